@@ -1,0 +1,13 @@
+namespace DependDB.Util {
+	/// <summary>
+	/// The attribute marks the database column type used for this enum.
+	/// </summary>
+	[EnumDatabaseType(typeof(string))]
+	public enum MemberTypeEnum {
+		None,
+		Method,
+		Property,
+		Event,
+		Field
+	}
+}

@@ -1,0 +1,7 @@
+namespace DependDB.BuildProcessor.Base
+{
+    public interface IBuildProcessorPartMetadata
+    {
+        string Name { get; }
+    }
+}

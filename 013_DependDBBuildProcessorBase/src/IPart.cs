@@ -1,0 +1,8 @@
+namespace DependDB.BuildProcessor.Base
+{
+    public interface IPart
+    {
+        string Name { get; set; }
+        string Type { get; }
+    }
+}

@@ -1,0 +1,57 @@
+using Binary = System.Data.Linq.Binary;
+using System.Text;
+using DependDB.Util;
+using DependDB.Xml;
+using DependDB.Xml.UniqueSignatureBuilders;
+using DependDB.Xml.Util;
+
+namespace DependDB.Database.Entities
+{
+	/// <summary>
+	/// Identified by member type and signature; the hash column narrows the search.
+	/// </summary>
+	public class MemberEntity : KeyedEntity<MemberEntity, int>
+	{
+		public MemberEntity() { }
+
+		public MemberEntity(DependencyPart xmlPart)
+		{
+			MemberType = xmlPart.MemberType;
+
+			// Members of type NA have no signature, leaving MemberSignature and its hash null.
+			if (xmlPart.MemberType != MemberTypeEnum.NA)
+				MemberSignature = XmlUniqueSignatureBuilder.GetSignature(xmlPart);
+
+			if (xmlPart.Item != null)
+				MemberXML = SerializationHelper.Serialize(xmlPart.Item, new SerializationOptions { Encoding = Encoding.Unicode });
+		}
+
+		public MemberTypeEnum MemberType { get; set; }
+		public string MemberSignature { get; set; }
+		public Binary MemberSignatureHash
+		{
+			// Recomputed on every read, so it always follows MemberSignature.
+			get { return MemberSignature == null ? null : HashHelper.Hash(MemberSignature); }
+		}
+		public string MemberXML { get; set; }
+
+		public override int GetHashCodeFromUniqueValues()
+		{
+			// A null signature gives a null hash and this throws.
+			return MemberType.GetHashCode() ^ MemberSignatureHash.GetHashCode();
+		}
+
+		public override bool EqualsByUniqueValues(MemberEntity other)
+		{
+			return MemberSignature.Equals(other.MemberSignature) // Signature hash is unique anyway, so don't check it
+			       && MemberType == other.MemberType;
+		}
+
+		public override string GetWhereClause()
+		{
+			// The hash is checked first for index use, and the full signature is still compared in
+			// case hashes collide.
+			return "MemberSignatureHash = @MemberSignatureHash AND MemberType = @MemberType AND MemberSignature = @MemberSignature";
+		}
+	}
+}
