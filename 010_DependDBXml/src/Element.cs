@@ -153,12 +153,12 @@ namespace DependDB.Xml
             get
             {
                 if (Item == null)
-                    return MemberTypeEnum.Type;
+                    return MemberTypeEnum.None;
                 if (Item is Method) return MemberTypeEnum.Method;
                 if (Item is Property) return MemberTypeEnum.Property;
                 if (Item is Event) return MemberTypeEnum.Event;
                 if (Item is Field) return MemberTypeEnum.Field;
-                return MemberTypeEnum.Type;
+                return MemberTypeEnum.None;
             }
         }
 
@@ -167,7 +167,7 @@ namespace DependDB.Xml
         {
             get
             {
-                if (MemberType == MemberTypeEnum.Type)
+                if (MemberType == MemberTypeEnum.None)
                 {
                     switch (this.typeType)
                     {
@@ -291,7 +291,7 @@ namespace DependDB.Xml
 
         public override string ToString()
         {
-            if (MemberType == MemberTypeEnum.Type)
+            if (MemberType == MemberTypeEnum.None)
                 return fullyQualifiedTypeName;
             return fullyQualifiedTypeName + "." + UniqueSignature;
         }

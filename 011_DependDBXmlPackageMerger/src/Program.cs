@@ -4,7 +4,7 @@ using System.IO;
 using log4net;
 using log4net.Config;
 
-using DependDB.Util.Options;
+using Mono.Options;
 using DependDB.Xml.Merging;
 
 namespace DependDB.Xml.PackageMerger

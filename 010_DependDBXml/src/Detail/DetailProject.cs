@@ -20,7 +20,7 @@ namespace DependDB.Xml.Detail
 
         public bool IsLatest
         {
-            get { return RelevancyStatus == RelevancyStatus.Latest && relevancyStatusSource == null; }
+            get { return RelevancyStatus == RelevancyStatus.RelevantForQueries && relevancyStatusSource == null; }
         }
 
         /// <remarks/>

@@ -23,7 +23,7 @@ namespace DependDB.Xml.UniqueSignatureBuilders
 
             switch (dependencyPart.MemberType)
             {
-                case MemberTypeEnum.Type:
+                case MemberTypeEnum.None:
                     {
                         var typeSignatureBuilder = new XmlUniqueTypeSignatureBuilder(dependencyPart.fullyQualifiedTypeName, dependencyPart.GenericTypeParameters);
                         return typeSignatureBuilder.GetSignature();

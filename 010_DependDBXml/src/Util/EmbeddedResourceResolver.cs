@@ -16,9 +16,9 @@ namespace DependDB.Xml.Util
 
         private const string c_resourceNamespace = "DependDB.Xml.{0}";
 
-		private readonly Assembly _resourceAssembly;
+		private readonly System.Reflection.Assembly _resourceAssembly;
 
-		public EmbeddedResourceResolver(Assembly resourceAssembly) {
+		public EmbeddedResourceResolver(System.Reflection.Assembly resourceAssembly) {
 			if (resourceAssembly == null) {
 				throw new ArgumentNullException("resourceAssembly");
 			}

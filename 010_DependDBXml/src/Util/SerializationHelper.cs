@@ -61,7 +61,7 @@ namespace DependDB.Xml.Util
         /// </summary>
         /// <param name="obj">The object to serialize.</param>
         /// <returns>XML represetation of object.</returns>
-        public static Stream SerializeToStream(object obj, Stream stream = null, SerializationOptions options = null)
+        public static Stream SerializeToStream(this object obj, Stream stream = null, SerializationOptions options = null)
         {
             stream = stream ?? new MemoryStream();
             // A new MemoryStream comes back positioned at its end, so callers must rewind it
@@ -74,7 +74,7 @@ namespace DependDB.Xml.Util
         /// </summary>
         /// <param name="obj">The object to serialize.</param>
         /// <returns>XML represetation of object.</returns>
-        public static Stream SerializeToStreamWithCompression(object obj, SerializationOptions options = null)
+        public static Stream SerializeToStreamWithCompression(this object obj, SerializationOptions options = null)
         {
             options = options ?? new SerializationOptions();
             var mStream = new MemoryStream();
@@ -95,7 +95,7 @@ namespace DependDB.Xml.Util
             return resultStream;
         }
 
-        public static void SerializeToFileWithCompression(object obj, FileStream fileStream)
+        public static void SerializeToFileWithCompression(this object obj, FileStream fileStream)
         {
             using (var cStream = new GZipStream(fileStream, CompressionMode.Compress))
             {
@@ -175,7 +175,7 @@ namespace DependDB.Xml.Util
         /// Deserilizes the xml file to an object
         /// </summary>
         /// <param name="filePath">xml file path</param>
-        public static T DeserializeFrom<T>(string filePath)
+        public static T DeserializeFrom<T>(this string filePath)
         {
             // The file must already exist; DeserializeFrom(Stream) then detects gzip from its
             // first two bytes.
@@ -245,7 +245,7 @@ namespace DependDB.Xml.Util
         {
             XmlSchemaSet schemaSet = new XmlSchemaSet
                                      {
-                                         XmlResolver = new EmbeddedResourceResolver(Assembly.GetExecutingAssembly())
+                                         XmlResolver = new EmbeddedResourceResolver(System.Reflection.Assembly.GetExecutingAssembly())
                                      };
             // The embedded-resource resolver lets includes and imports in the loaded schema be
             // found inside this assembly, so Compile can resolve them before any reader is
