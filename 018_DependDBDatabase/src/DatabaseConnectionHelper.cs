@@ -1,7 +1,7 @@
 using System.Configuration;
 using System.Data.Common;
-using System.Data.SqlClient;
 using Dapper;
+using Npgsql;
 
 namespace DependDB.Database
 {
@@ -13,8 +13,8 @@ namespace DependDB.Database
 		/// </summary>
 		public static DbConnection GetOpenConnection(string connectionString = null)
 		{
-			SqlConnection connection = new SqlConnection(connectionString ?? ConfigurationManager.ConnectionStrings["DependDBDataContextConnectionString"].ConnectionString);
-			SqlMapper.SetCommandTimeout(connection, 0);
+			NpgsqlConnection connection = new NpgsqlConnection(connectionString ?? ConfigurationManager.ConnectionStrings["DependDBDataContextConnectionString"].ConnectionString);
+			SqlMapper.Settings.CommandTimeout = 0;
 			connection.Open();
 			return connection;
 		}

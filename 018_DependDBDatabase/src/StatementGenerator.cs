@@ -103,7 +103,7 @@ namespace DependDB.Database
             // Keyed types get the generated identity back in the same batch.
             if (key != null)
             {
-                sb.Append("SELECT @@IDENTITY;");
+                sb.Append("SELECT lastval();");
             }
 
             return sb.ToString();

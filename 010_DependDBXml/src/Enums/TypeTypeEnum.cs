@@ -30,5 +30,13 @@ namespace DependDB.Xml.Enums
         /// <remarks/>
         [EnumMemberAttribute()]
         Assembly,
+
+        /// <remarks/>
+        [EnumMemberAttribute()]
+        Unknown,
+
+        /// <remarks/>
+        [EnumMemberAttribute()]
+        TypeSpecification,
     }
 }

@@ -19,7 +19,7 @@ namespace DependDB.Database.Entities
 			MemberType = xmlPart.MemberType;
 
 			// Members of type NA have no signature, leaving MemberSignature and its hash null.
-			if (xmlPart.MemberType != MemberTypeEnum.NA)
+			if (xmlPart.MemberType != MemberTypeEnum.None)
 				MemberSignature = XmlUniqueSignatureBuilder.GetSignature(xmlPart);
 
 			if (xmlPart.Item != null)

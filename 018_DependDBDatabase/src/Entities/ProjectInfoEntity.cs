@@ -46,7 +46,7 @@ namespace DependDB.Database.Entities
 		public bool IsLatestInBranch
 		{
 			// Latest only when relevant in the window and no other source set the status.
-			get { return RelevancyStatus == RelevancyStatus.RelevantInAUWindow && RelevancyStatusSource == null; }
+			get { return RelevancyStatus == RelevancyStatus.RelevantForQueries && RelevancyStatusSource == null; }
 		}
 
 		public override int GetHashCodeFromUniqueValues()
