@@ -36,9 +36,7 @@ namespace DependDB.Util
 
             Directory.CreateDirectory(Path.GetDirectoryName(possibleFilePath));
 
-            string downloaderCodeBase = Path.Combine(
-                Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase),
-                Path.GetFileName(typeof(Downloader).Assembly.CodeBase)).Replace("file:\\", "");
+            string downloaderCodeBase = new Uri(typeof(Downloader).Assembly.CodeBase).LocalPath;
             var instance = (Downloader)s_domain.CreateInstanceFromAndUnwrap(downloaderCodeBase, typeof(Downloader).FullName);
             instance.Download(uriString, possibleFilePath);
 

@@ -6,8 +6,8 @@ using System.Text;
 namespace DependDB.Util {
 	public static class StringShortener {
 		/// <summary>
-		/// Example: "GetValue" with no word list splits into "Get" and "Value"; "Value" becomes
-		/// "Val", giving "GetVal." because the result is shorter than the input.
+		/// Example: "DependencyDetail" with no word list splits into "Dependency" and "Detail";
+		/// "Dependency" becomes "Dep", giving "DepDetail." because the result is shorter than the input.
 		/// </summary>
 		public static string Shorten(string s, IEnumerable<string> discernableWords = null, string shortenedSuffix = ".", string unshortenedSuffix = "") {
 			StringBuilder sb = new StringBuilder();
@@ -21,9 +21,7 @@ namespace DependDB.Util {
 			foreach(string word in CamelSplit(s)) {
 				sb.Append(ShortenTillXthVowel(word, 2, 3));
 			}
-			// Compares against the remainder after the shared prefix is removed, not against the
-			// whole input.
-			sb.Append(sb.Length < s.Length ? shortenedSuffix : unshortenedSuffix);
+			sb.Append(sb.Length < s.Length + insignificantChars ? shortenedSuffix : unshortenedSuffix);
 			return sb.ToString();
 		}
 

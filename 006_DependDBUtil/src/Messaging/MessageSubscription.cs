@@ -5,7 +5,8 @@ namespace DependDB.Util.Messaging
 {
   /// <summary>
   /// Wraps a subscriber's action and filter in DelegateReference objects. Action and Filter are
-  /// read through them on every access, so delivery is skipped whenever either comes back null.
+  /// read through them on every access; once either comes back null, ExecutionStrategy is null and
+  /// the channel drops the subscription.
   /// </summary>
   public class MessageSubscription<TPayload> : IMessageSubscription
   {
@@ -38,6 +39,8 @@ namespace DependDB.Util.Messaging
     {
       get
       {
+        if (Action == null || Filter == null)
+          return null;
         // The payload arrives as object. A null payload becomes default(TPayload), so value-type
         // subscribers get the default value rather than a failed cast.
         return (arguments) =>
@@ -76,7 +79,7 @@ namespace DependDB.Util.Messaging
     {
       // BeginInvoke queues the call and returns at once. The publisher never waits for the action
       // and never sees its exceptions.
-      _dispatcher.BeginInvoke(action, payload);
+      _dispatcher.BeginInvoke(DispatcherPriority.Normal, action, payload);
     }
   }
 }

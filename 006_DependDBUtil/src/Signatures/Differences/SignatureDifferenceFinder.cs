@@ -59,9 +59,7 @@ namespace DependDB.Util.Signatures.Differences
         {
             List<SignatureDifference> differences = new List<SignatureDifference>();
 
-            // This compares the two references, not the names, so equal names held in two
-            // different lists still count as a difference.
-            if (actual.EnclosingTypeNames != expected.EnclosingTypeNames)
+            if (!actual.EnclosingTypeNames.SequenceEqual(expected.EnclosingTypeNames))
             {
                 differences.Add(new EnclosingTypeNamesDifference(actual.EnclosingTypeNames, expected.EnclosingTypeNames));
             }
