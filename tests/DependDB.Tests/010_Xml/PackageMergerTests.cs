@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Linq;
+using DependDB.Xml;
+using DependDB.Xml.Builders;
+using DependDB.Xml.Enums;
+using DependDB.Xml.Merging;
+using DependDB.Xml.Package;
+using DependDB.Xml.PackageMerger;
+using DependDB.Xml.Util;
+using Xunit;
+
+namespace DependDB.Tests.Xml
+{
+    public class PackageMergerTests : IDisposable
+    {
+        private readonly DirectoryInfo _root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "merger-" + Guid.NewGuid()));
+        private DirectoryInfo In => Directory.CreateDirectory(Path.Combine(_root.FullName, "in"));
+        private DirectoryInfo Out => new DirectoryInfo(Path.Combine(_root.FullName, "out"));
+
+        public void Dispose()
+        {
+            _root.Delete(true);
+        }
+
+        private static int RunMerger(params string[] args)
+        {
+            CommandLineArguments.Reset();
+            return (int) typeof(CommandLineArguments).Assembly.EntryPoint.Invoke(null, new object[] { args });
+        }
+
+        [Fact]
+        public void MergerProgramMergesThePackagesOfOneProjectIntoOneFile()
+        {
+            File.WriteAllText(Path.Combine(In.FullName, "Shop_1.xml"), Packages.Xml("Shop.Core", 1, 2));
+            File.WriteAllText(Path.Combine(In.FullName, "Shop_2.xml"), Packages.Xml("Shop.Web", 2, 1, to: "web@shop.example"));
+
+            Assert.Equal(0, RunMerger("-i=" + In.FullName, "-o=" + Out.FullName));
+
+            var written = Out.GetFiles().Single();
+            Assert.Equal("Shop_2.xml", written.Name);
+            DependencyPackage merged;
+            using (var stream = written.OpenRead())
+                merged = SerializationHelper.DeserializeWithValidation<DependencyPackage>(stream, SchemaType.Package,
+                    w => throw new Exception("schema warning: " + w.Message));
+
+            Assert.Equal(new[] { "1 Shop.Core", "2 log4net", "3 Shop.Web" }, merged.Assemblies.Select(a => a.id + " " + a.name).OrderBy(s => s));
+            var dependency = Assert.Single(merged.Dependencies);
+            Assert.Equal(2, dependency.Referenced.assemblyRef);
+            Assert.Equal(new[] { "1 Shop.Core.Main", "3 Shop.Web.Main" },
+                dependency.Dependents.Select(d => d.assemblyRef + " " + d.fullyQualifiedTypeName).OrderBy(s => s));
+            Assert.Equal("dev@shop.example,web@shop.example", merged.notificationToAddresses);
+        }
+
+        [Fact]
+        public void MergerProgramRefusesAMissingInputFolder()
+        {
+            Assert.Equal(-1, RunMerger("-i=" + Path.Combine(_root.FullName, "missing"), "-o=" + Out.FullName));
+            Assert.False(Out.Exists);
+        }
+
+        [Fact]
+        public void MergeRefusesPackagesOfDifferentProjects()
+        {
+            File.WriteAllText(Path.Combine(In.FullName, "a.xml"), Packages.Xml("Shop.Core", 1, 2));
+            File.WriteAllText(Path.Combine(In.FullName, "b.xml"), Packages.Xml("Shop.Web", 1, 2, version: "2.0"));
+            Directory.CreateDirectory(Out.FullName);
+
+            Assert.Throws<InvalidOperationException>(() => DependencyPackageMerger.Merge(In, Out));
+            Assert.Empty(Out.GetFiles());
+        }
+
+        [Fact]
+        public void BuilderRenumbersNewAssembliesKeepsKnownOnesAndDropsUnusedForeignOnes()
+        {
+            var second = Packages.Read(Packages.Xml("Shop.Core", 7, 8));
+            second.Assemblies = second.Assemblies.Concat(new[]
+            {
+                new Assembly { id = 9, name = "Unused", version = "1", culture = "", publicKeyToken = "", origin = AssemblyOrigin.OtherProject },
+                new Assembly { id = 10, name = "Shop.Tools", version = "1", culture = "", publicKeyToken = "", origin = AssemblyOrigin.OwnProject }
+            }).ToArray();
+
+            var package = new DependencyPackageBuilder(second.Project)
+                .AddPackage(Packages.Read(Packages.Xml("Shop.Core", 1, 2)))
+                .AddPackage(second)
+                .ToXml();
+
+            // Shop.Core and log4net keep their first ids; "Unused" used up id 3 but has no dependency.
+            Assert.Equal(new[] { "1 Shop.Core", "2 log4net", "4 Shop.Tools" }, package.Assemblies.Select(a => a.id + " " + a.name).OrderBy(s => s));
+            var rewritten = second.Dependencies.Single();
+            Assert.Equal(2, rewritten.Referenced.assemblyRef);
+            Assert.Equal(1, rewritten.Dependents.Single().assemblyRef);
+            // After renumbering the second package's dependency equals the first one's: it is kept once.
+            Assert.Single(package.Dependencies);
+        }
+
+        [Fact]
+        public void GroupingJoinsDependenciesOnOnePartWithEachDependentOnce()
+        {
+            var wider = Packages.Read(Packages.Xml("Shop.Core", 1, 2));
+            var dependents = wider.Dependencies[0].Dependents;
+            var other = Packages.Read(Packages.Xml("Shop.Core", 1, 2)).Dependencies[0].Dependents[0];
+            other.fullyQualifiedTypeName = "Shop.Core.Other";
+            wider.Dependencies[0].Dependents = new[] { dependents[0], other };
+
+            var package = new DependencyPackageBuilder(wider.Project)
+                .AddPackage(Packages.Read(Packages.Xml("Shop.Core", 1, 2)))
+                .AddPackage(wider)
+                .ToXml();
+            Assert.Equal(2, package.Dependencies.Length);
+
+            package.GroupDependenciesByReferenced();
+
+            var dependency = Assert.Single(package.Dependencies);
+            Assert.Equal(new[] { "Shop.Core.Main", "Shop.Core.Other" }, dependency.Dependents.Select(d => d.fullyQualifiedTypeName).OrderBy(s => s));
+        }
+    }
+}
