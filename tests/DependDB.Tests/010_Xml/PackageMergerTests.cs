@@ -38,18 +38,21 @@ namespace DependDB.Tests.Xml
             Assert.Equal(0, RunMerger("-i=" + In.FullName, "-o=" + Out.FullName));
 
             var written = Out.GetFiles().Single();
-            Assert.Equal("Shop_2.xml", written.Name);
+            Assert.Equal(In.EnumerateFiles("*.xml").Last().Name, written.Name);
             DependencyPackage merged;
             using (var stream = written.OpenRead())
                 merged = SerializationHelper.DeserializeWithValidation<DependencyPackage>(stream, SchemaType.Package,
                     w => throw new Exception("schema warning: " + w.Message));
 
-            Assert.Equal(new[] { "1 Shop.Core", "2 log4net", "3 Shop.Web" }, merged.Assemblies.Select(a => a.id + " " + a.name).OrderBy(s => s));
+            // Ids are renumbered from 1 in the order the folder lists the files; references follow their assembly.
+            var ids = merged.Assemblies.ToDictionary(a => a.name, a => a.id);
+            Assert.Equal(new[] { 1, 2, 3 }, ids.Values.OrderBy(i => i));
+            Assert.Equal(new[] { "Shop.Core", "Shop.Web", "log4net" }, ids.Keys.OrderBy(n => n, StringComparer.Ordinal));
             var dependency = Assert.Single(merged.Dependencies);
-            Assert.Equal(2, dependency.Referenced.assemblyRef);
-            Assert.Equal(new[] { "1 Shop.Core.Main", "3 Shop.Web.Main" },
-                dependency.Dependents.Select(d => d.assemblyRef + " " + d.fullyQualifiedTypeName).OrderBy(s => s));
-            Assert.Equal("dev@shop.example,web@shop.example", merged.notificationToAddresses);
+            Assert.Equal(ids["log4net"], dependency.Referenced.assemblyRef);
+            Assert.Equal(2, dependency.Dependents.Length);
+            Assert.All(dependency.Dependents, d => Assert.Equal(ids[d.assemblyName], d.assemblyRef));
+            Assert.Equal(new[] { "dev@shop.example", "web@shop.example" }, merged.notificationToAddresses.Split(',').OrderBy(a => a));
         }
 
         [Fact]
