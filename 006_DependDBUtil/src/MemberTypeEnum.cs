@@ -8,6 +8,8 @@ namespace DependDB.Util {
 		Method,
 		Property,
 		Event,
-		Field
+		Field,
+		/// <summary>A member of no particular kind (a member reference, see ElementIdentifier.BelongsTo).</summary>
+		Member
 	}
 }

@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using Dapper;
 using DependDB.Database.Entities;
 using DependDB.Database.Repositories;
-using DependDB.Database.Services;
 using DependDB.Util;
 using System.Data.Linq;
 using DependDB.WebService.Interfaces;
@@ -181,8 +180,8 @@ namespace DependDB.WebService
 
             return Db.Query(
                     @"SELECT DISTINCT 
-                  x.Id as AssemblyId, ap.ProjectVersionId as Id, ap.ProjectName, ap.BranchName as ProjectBranch, ap.Version as ProjectVersion, ap.SourceControlUrl, ap.RelevancyStatus,
-                  sp.ProjectName as SourceProjectName, sp.BranchName as SourceBranchName, sp.VersionString as SourceVersionString
+                  x.Id as ""AssemblyId"", ap.ProjectVersionId as ""Id"", ap.ProjectName as ""ProjectName"", ap.BranchName as ""ProjectBranch"", ap.Version as ""ProjectVersion"", ap.SourceControlUrl as ""SourceControlUrl"", ap.RelevancyStatus as ""RelevancyStatus"",
+                  sp.ProjectName as ""SourceProjectName"", sp.BranchName as ""SourceBranchName"", sp.VersionString as ""SourceVersionString""
                 FROM AssemblyProjectInfoView ap
                   INNER JOIN CreateTableFromXmlList(@AssemblyIds) AS x ON ap.AssemblyId = x.Id
                   LEFT OUTER JOIN ProjectInfoView sp ON sp.ProjectVersionId = ap.RelevancyStatusSourceProjectVersion",
@@ -223,9 +222,7 @@ namespace DependDB.WebService
                 return Enumerable.Empty<DependencyEntity>();
 
             return
-                Db.Query<DependencyEntity, DependencyPartEntity, AssemblyEntity, TypeEntity, MemberEntity,
-                    DependencyPartEntity, AssemblyEntity, TypeEntity, MemberEntity, DependencyTypeEntity,
-                    DependencyCategoryEntity, DependencyEntity>(
+                Db.Query(
                         string.Format(
                             @"SELECT {0}
                             FROM Dependency d
@@ -243,7 +240,7 @@ namespace DependDB.WebService
 
                               INNER JOIN DependencyType t ON d.DependencyTypeId = t.Id
                               INNER JOIN DependencyCategory c ON t.Category = c.Id
-                            WHERE d.QueryRelevancy IS NOT NULL", c_selects, direction.DependencyColumnName), Map,
+                            WHERE d.QueryRelevancy IS NOT NULL", c_selects, direction.DependencyColumnName), c_types, Map,
                         new {PartIds = xml}, splitOn: "Id");
         }
 
@@ -251,6 +248,15 @@ namespace DependDB.WebService
         /// Dapper calls this once per row. Nullable joins (rt, rm, dt, dm) can arrive as null when
         /// the part has no type or member, and they are assigned as they come.
         /// </summary>
+        private static readonly Type[] c_types = { typeof(DependencyEntity), typeof(DependencyPartEntity), typeof(AssemblyEntity), typeof(TypeEntity), typeof(MemberEntity),
+            typeof(DependencyPartEntity), typeof(AssemblyEntity), typeof(TypeEntity), typeof(MemberEntity), typeof(DependencyTypeEntity), typeof(DependencyCategoryEntity) };
+
+        private static DependencyEntity Map(object[] o)
+        {
+            return Map((DependencyEntity)o[0], (DependencyPartEntity)o[1], (AssemblyEntity)o[2], (TypeEntity)o[3], (MemberEntity)o[4],
+                (DependencyPartEntity)o[5], (AssemblyEntity)o[6], (TypeEntity)o[7], (MemberEntity)o[8], (DependencyTypeEntity)o[9], (DependencyCategoryEntity)o[10]);
+        }
+
         private static DependencyEntity Map(DependencyEntity d, DependencyPartEntity rp, AssemblyEntity ra, TypeEntity rt, MemberEntity rm, DependencyPartEntity dp, AssemblyEntity da, TypeEntity dt, MemberEntity dm, DependencyTypeEntity t, DependencyCategoryEntity c)
         {
             rp.Assembly = ra;
@@ -285,9 +291,7 @@ namespace DependDB.WebService
                 return Enumerable.Empty<DependencyEntity>();
 
             return
-                Db.Query<DependencyEntity, DependencyPartEntity, AssemblyEntity, TypeEntity, MemberEntity,
-                    DependencyPartEntity, AssemblyEntity, TypeEntity, MemberEntity, DependencyTypeEntity,
-                    DependencyCategoryEntity, DependencyEntity>(
+                Db.Query(
                         string.Format(
                           @"SELECT {0}                            
                           FROM Dependency d
@@ -303,7 +307,7 @@ namespace DependDB.WebService
 
                             INNER JOIN DependencyType t ON d.DependencyTypeId = t.Id
                             INNER JOIN DependencyCategory c ON t.Category = c.Id
-                          WHERE {1}", c_selects, query.WhereExpression), Map, query.Parameters, splitOn: "Id");
+                          WHERE {1}", c_selects, query.WhereExpression), c_types, Map, query.Parameters, splitOn: "Id");
         }
 
         private Query BuildQuery(TypeIdentifier typeIdentifier, bool includeMembersInSearch, DependencyDirection direction)
@@ -331,8 +335,8 @@ namespace DependDB.WebService
             // the type-wide condition.
             var query = BuildQuery(typeIdentifier, true, direction);
 
-            // Dapper expands the IN @MemberIds list parameter into one parameter per id.
-            query.WhereExpression += string.Format(" AND {0}p.MemberId IN @MemberIds", direction.SearchPrefix);
+            // Dapper passes the @MemberIds list as one array parameter.
+            query.WhereExpression += string.Format(" AND {0}p.MemberId = ANY(@MemberIds)", direction.SearchPrefix);
             query.Parameters.MemberIds = memberIds;
             return query;
         }

@@ -9,8 +9,8 @@ using DependDB.Xml.Detail;
 namespace DependDB.WebService.Interfaces
 {
 	/// <summary>
-	/// REST contract. Every query has an XML and a JSON variant, and all responses use the
-	/// DependDBCacheProfile. Parameter names must match the placeholders in the UriTemplates.
+	/// REST contract. Every query has an XML and a JSON variant. Parameter names must match the
+	/// placeholders in the UriTemplates.
 	/// </summary>
 	[ServiceContract(Namespace = DependDBServiceNamespace.NAMESPACE)]
 	public interface IDependDBService
@@ -26,7 +26,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Count.Xml,
 			ResponseFormat = WebMessageFormat.Xml)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencyCount GetDependencyCountTypeAndMembersXML(string assemblyName, string fullyQualifiedTypeName, Int32 projectCap, Int32 dependencyCap);
 
 		#endregion
@@ -37,7 +36,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Count.Json,
 			ResponseFormat = WebMessageFormat.Json)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencyCount GetDependencyCountTypeAndMembersJSON(string assemblyName, string fullyQualifiedTypeName, Int32 projectCap, Int32 dependencyCap);
 
 		#endregion
@@ -52,14 +50,12 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Summary.Type.Xml,
 			ResponseFormat = WebMessageFormat.Xml)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencySummary GetDependencySummaryForTypeXML(string assemblyName, string fullyQualifiedTypeName);
 
 		[OperationContract]
 		[WebGet(
 			UriTemplate = UriTemplates.Summary.Type.Json,
 			ResponseFormat = WebMessageFormat.Json)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencySummary GetDependencySummaryForTypeJSON(string assemblyName, string fullyQualifiedTypeName);
 		
 		#endregion
@@ -75,7 +71,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Summary.Members.Xml,
 			ResponseFormat = WebMessageFormat.Xml)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencySummary GetDependencySummaryForMembersXML(string assemblyName, string fullyQualifiedTypeName, string members);
 		
 		#endregion
@@ -86,7 +81,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Summary.Members.Json,
 			ResponseFormat = WebMessageFormat.Json)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencySummary GetDependencySummaryForMembersJSON(string assemblyName, string fullyQualifiedTypeName, string members);
 
 		#endregion
@@ -109,7 +103,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Detail.Member.Xml,
 			ResponseFormat = WebMessageFormat.Xml)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencyDetail GetDependencyDetailsForMemberXML(string assemblyName, string fullyQualifiedTypeName, string memberType, string memberSignature);
 
 		#endregion
@@ -120,7 +113,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Detail.Member.Json,
 			ResponseFormat = WebMessageFormat.Json)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencyDetail GetDependencyDetailsForMemberJSON(string assemblyName, string fullyQualifiedTypeName, string memberType, string memberSignature);
 
 		#endregion
@@ -135,7 +127,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Detail.Type.Xml,
 			ResponseFormat = WebMessageFormat.Xml)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencyDetail GetDependencyDetailsForTypeXML(string assemblyName, string fullyQualifiedTypeName);
 
 		#endregion
@@ -146,7 +137,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Detail.Type.Json,
 			ResponseFormat = WebMessageFormat.Json)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencyDetail GetDependencyDetailsForTypeJSON(string assemblyName, string fullyQualifiedTypeName);
 
 		#endregion
@@ -168,7 +158,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Neighbors.Member.Xml,
 			ResponseFormat = WebMessageFormat.Xml)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencyDetail GetDependencyNeighborsForMemberXML(string assemblyName, string fullyQualifiedTypeName, string memberType, string memberSignature);
 
 		#endregion
@@ -179,7 +168,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Neighbors.Member.Json,
 			ResponseFormat = WebMessageFormat.Json)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencyDetail GetDependencyNeighborsForMemberJSON(string assemblyName, string fullyQualifiedTypeName, string memberType, string memberSignature);
 		
 		#endregion
@@ -194,7 +182,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Neighbors.Type.Xml,
 			ResponseFormat = WebMessageFormat.Xml)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencyDetail GetDependencyNeighborsForTypeXML(string assemblyName, string fullyQualifiedTypeName);
 
 		#endregion
@@ -205,7 +192,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Neighbors.Type.Json,
 			ResponseFormat = WebMessageFormat.Json)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		DependencyDetail GetDependencyNeighborsForTypeJSON(string assemblyName, string fullyQualifiedTypeName);
 		
 		#endregion
@@ -235,7 +221,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Count.Xml,
 			ResponseFormat = WebMessageFormat.Xml)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		IAsyncResult BeginGetDependencyCountForTypeAndMembers(string assemblyName, string fullyQualifiedTypeName, Int32 projectCap, Int32 dependencyCap, AsyncCallback callback, Object asyncState);
 
 		/// <summary>
@@ -257,7 +242,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Summary.Type.Xml,
 			ResponseFormat = WebMessageFormat.Xml)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		IAsyncResult BeginGetDependencySummaryForType(string assemblyName, string fullyQualifiedTypeName, AsyncCallback callback, Object asyncState);
 
 		DependencySummary EndGetDependencySummaryForType(IAsyncResult result);
@@ -274,7 +258,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Summary.Members.Xml,
 			ResponseFormat = WebMessageFormat.Xml)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		IAsyncResult BeginGetDependencySummaryForMembers(string assemblyName, string fullyQualifiedTypeName, string members, AsyncCallback callback, Object asyncState);
 
 		DependencySummary EndGetDependencySummaryForMembers(IAsyncResult result);
@@ -295,7 +278,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Detail.Member.Xml,
 			ResponseFormat = WebMessageFormat.Xml)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		IAsyncResult BeginGetDependencyDetailsForMember(string assemblyName, string fullyQualifiedTypeName, string memberType, string memberSignature, AsyncCallback callback, Object asyncState);
 
 		DependencyDetail EndGetDependencyDetailsForMember(IAsyncResult result);
@@ -312,7 +294,6 @@ namespace DependDB.WebService.Interfaces
 		[WebGet(
 			UriTemplate = UriTemplates.Detail.Type.Xml,
 			ResponseFormat = WebMessageFormat.Xml)]
-		[AspNetCacheProfile("DependDBCacheProfile")]
 		IAsyncResult BeginGetDependencyDetailsForType(string assemblyName, string fullyQualifiedTypeName, AsyncCallback callback, Object asyncState);
 
 		DependencyDetail EndGetDependencyDetailsForType(IAsyncResult result);

@@ -164,6 +164,29 @@ namespace DependDB.WebService.Queries {
             return ConvertDependencyPart<DependencyPart>(part);
         }
 
+        /// <summary>
+        /// A fresh part of type T, filled from the cached element of the part and numbered with
+        /// this query's assembly id. A null part (no dependencies) gives null.
+        /// </summary>
+        private T ConvertDependencyPart<T>(DependencyPartEntity part) where T : DependencyPart, new() {
+            if (part == null)
+                return null;
+
+            var element = DatabaseToXmlHelper.CreateElement(part);
+            return new T {
+                assemblyRef = _databaseToXmlAssemblyId[part.Assembly.Id],
+                assemblyName = element.assemblyName,
+                fullyQualifiedTypeName = element.fullyQualifiedTypeName,
+                GenericTypeParameters = element.GenericTypeParameters,
+                typeType = element.typeType,
+                memberSignature = element.memberSignature,
+                Item = element.Item,
+                sourceFile = part.SourceFile,
+                sourceLine = part.SourceLine ?? 0,
+                sourceLineSpecified = part.SourceLine.HasValue,
+            };
+        }
+
         private DetailProject ConvertProject(ProjectInfoEntity entity) {
             var xmlEntity = new DetailProject {
                 id = _indexedProjectVersions[entity],
