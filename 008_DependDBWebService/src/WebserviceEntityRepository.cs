@@ -206,7 +206,7 @@ namespace DependDB.WebService
                                 projectInfo
                             };
                         })
-                        .Where(d => querySet.Contains(d.assemblyId) || d.projectInfo.RelevancyStatus == RelevancyStatus.Irrelevant)
+                        .Where(d => querySet.Contains(d.assemblyId) || d.projectInfo.RelevancyStatus != RelevancyStatus.Irrelevant)
                         .GroupBy(d => d.assemblyId, d => d.projectInfo)
                         .ToDictionary(d => d.Key, d => d.AsEnumerable());
         }

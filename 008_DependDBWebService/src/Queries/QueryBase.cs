@@ -448,12 +448,14 @@ namespace DependDB.WebService.Queries
             /// <returns>Null if the dependency set contained no dependencies.</returns>
             public IndirectDependencySearchArgs NextLevel(IEnumerable<DependencyEntity> dependencies)
             {
-                // Only dependencies not already keyed in the shared dictionary go on, so a part
-                // reached before is not searched again. Nothing here adds the new dependencies to
-                // that dictionary, so the check covers only the starting level unless the
-                // dictionary is filled elsewhere. An empty filtered set yields null, which ends
+                // Only dependencies not already keyed in the shared dictionary go on, so a
+                // dependency reached before is not searched again; the new ones are added to it,
+                // so a cycle at any level ends. An empty filtered set yields null, which ends
                 // that direction of the search.
-                var result = new IndirectDependencySearchArgs(dependencies.Where(d => !_cycleDetectionDictionary.ContainsKey(d)), _dependencyTypeIdsToTraverse,  _cycleDetectionDictionary);
+                var newDependencies = dependencies.Where(d => !_cycleDetectionDictionary.ContainsKey(d)).ToArray();
+                foreach (var dependency in newDependencies)
+                    _cycleDetectionDictionary[dependency] = dependency;
+                var result = new IndirectDependencySearchArgs(newDependencies, _dependencyTypeIdsToTraverse,  _cycleDetectionDictionary);
 
                 if (result.Dependencies.Any())
                     return result;
