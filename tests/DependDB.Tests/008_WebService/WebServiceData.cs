@@ -86,10 +86,8 @@ namespace DependDB.Tests.WebService
       var part = new DependencyPartEntity(xmlPart) { AssemblyId = _assemblyIds[assemblyName], Type = _types[xmlPart.fullyQualifiedTypeName] };
       if (xmlPart.Item != null)
       {
-        // MemberType is stored by name (the schema's text column); the generic insert would bind the enum's number.
         var member = new MemberEntity(xmlPart);
-        member.Id = repo.Db.Query<int>("INSERT INTO Member (MemberType, MemberSignature, MemberSignatureHash, MemberXML) VALUES (@Type, @MemberSignature, @MemberSignatureHash, @MemberXML) RETURNING Id",
-            new { Type = member.MemberType.ToString(), member.MemberSignature, member.MemberSignatureHash, member.MemberXML }).Single();
+        repo.Insert<MemberEntity, int>(member);
         part.Member = member;
       }
       return _partIds[name] = repo.Insert<DependencyPartEntity, long>(part);
