@@ -27,6 +27,8 @@ namespace DependDB.Xml
 
         private int metadataTokenField;
 
+        // A cache of memberSignature parsed; not carried when the element crosses an AppDomain.
+        [NonSerialized]
         private DependDB.Util.MethodSignatures.Signature _signatureType;
 
         /// <remarks/>

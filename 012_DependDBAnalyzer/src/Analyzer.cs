@@ -6,7 +6,6 @@ using log4net;
 using DependDB.Analyzer.Base;
 using DependDB.Util;
 using DependDB.Xml.Report;
-using File = DependDB.Xml.File;
 using Assembly = DependDB.Xml.Assembly;
 using Dependency = DependDB.Xml.Dependency;
 using TalkBack.Brokers;

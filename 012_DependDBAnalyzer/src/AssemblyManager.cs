@@ -25,8 +25,8 @@ namespace DependDB.Analyzer
 		{
 			var assemblyDef = CreateAssembly(assembly);
 
-			// We set the origin explicitly to Project here.
-			assemblyDef.origin = AssemblyOrigin.Project;
+			// We set the origin explicitly to OwnProject here.
+			assemblyDef.origin = AssemblyOrigin.OwnProject;
 
 			FindOrInsertAssembly(assemblyDef);
 		}

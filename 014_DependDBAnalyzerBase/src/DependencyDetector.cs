@@ -91,7 +91,7 @@ namespace DependDB.Analyzer.Base
          // For project assemblies only inheritance-style links pass. Only the first dependent's
          // type is checked, so Dependents must hold at least one entry whose type parses as a
          // DependencyType.
-         if (referencedAssembly.origin == Xml.Enums.AssemblyOrigin.PROJECT && !IndirectTraversalHelper.IsAnIndirectTraversedDependencyType(dependency.Dependents[0].dependencyType))
+         if (referencedAssembly.origin == Xml.Enums.AssemblyOrigin.OwnProject && !IndirectTraversalHelper.IsAnIndirectTraversedDependencyType(dependency.Dependents[0].dependencyType))
          {
             return;
          }

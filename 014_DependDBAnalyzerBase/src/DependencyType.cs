@@ -32,6 +32,10 @@ namespace DependDB.Analyzer.Base
       FieldAccess,
       StaticFieldAccess,
       EventDefinition,
-      TypeOf
+      TypeOf,
+      /// <summary>
+      /// A type found inside the referenced type: a generic argument, an array element or a modifier.
+      /// </summary>
+      UsesIndirect
    }
 }

@@ -263,7 +263,7 @@ namespace DependDB.SourceLocator
                 return Enumerable.Empty<uint>();
             }
 
-            if (dependent.MemberType != MemberTypeEnum.Undefined)
+            if (dependent.MemberType != MemberTypeEnum.None)
             {
                 // If the member token does not resolve directly, the declaring type's members are
                 // searched for a matching token; SingleOrDefault throws if more than one matches.
@@ -280,7 +280,7 @@ namespace DependDB.SourceLocator
                 }
 
             }
-            else if (dependent.MemberType == MemberTypeEnum.Undefined)
+            else if (dependent.MemberType == MemberTypeEnum.None)
             {
                 // Every member is cast to IMetadataObjectWithToken, so a member that is not one
                 // throws when the sequence is enumerated.

@@ -198,7 +198,7 @@ namespace DependDB.SourceLocator
         {
             // An enum has no method bodies of its own beyond a type initializer, so it yields no
             // tokens.
-            if (dependent.typeType == Enums.TypeTypeEnum.Enum) // enum members won't have code, but TypeInitializer
+            if (dependent.typeType == Xml.Enums.TypeTypeEnum.Enum) // enum members won't have code, but TypeInitializer
             {
                 return Enumerable.Empty<int>();
             }

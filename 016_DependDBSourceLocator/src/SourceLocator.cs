@@ -4,14 +4,6 @@ using DependDB.Xml.Package;
 
 namespace DependDB.SourceLocator
 {
-    public interface ISourceLocator
-    {
-        DependencyPackage Run(DependencyPackage package,
-                              IEnumerable<FileInfo> projectAssemblyPaths,
-                              IEnumerable<DirectoryInfo> referencesDirectories,
-                              string projectRoot);
-    }
-
     public static class SourceLocator
     {
         /// <summary>

@@ -27,7 +27,7 @@ namespace DependDB.Analyzer.DependencyDetectors
             ITypeDefinition eventDelegateType;
 			if (Resolver.ResolveType(metadata.Type, out eventDelegateType))
 			{
-				RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.EventDeclaration,
+				RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.EventDefinition,
                        DependencyPartHelpers.CreateRecursive(args.AssemblyManager, eventDelegateType),
                        DependencyPartHelpers.Create(args.AssemblyManager, metadata, SourceLocationHelpers.GetSourceLocation(args, metadata))));
 			}

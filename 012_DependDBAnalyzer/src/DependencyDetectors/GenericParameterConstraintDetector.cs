@@ -27,7 +27,7 @@ namespace DependDB.Analyzer.DependencyDetectors
                ITypeDefinition constraintType;
                if (Resolver.ResolveType(constraint, out constraintType))
                {
-                  RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.GenericConstraint,
+                  RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.GenericParameterConstraint,
                                                                         DependencyPartHelpers.CreateRecursive(args.AssemblyManager, constraintType),
                                                                         DependencyPartHelpers.Create(args)));
                }

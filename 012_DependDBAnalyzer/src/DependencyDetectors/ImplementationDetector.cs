@@ -7,7 +7,7 @@ using System.ComponentModel.Composition;
 namespace DependDB.Analyzer.DependencyDetectors
 {
     /// <summary>
-    /// Reports an ImplementsType dependency for every interface listed on a type that resolves.
+    /// Reports an Implementation dependency for every interface listed on a type that resolves.
     /// </summary>
     [Export(typeof(IDependencyDetector))]
     public class ImplementationDetector : DependencyDetector
@@ -32,7 +32,7 @@ namespace DependDB.Analyzer.DependencyDetectors
             {
                 if (inter.ResolveType(out interfaceType))
                 {
-                    RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.ImplementsType,
+                    RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.Implementation,
                             DependencyPartHelpers.CreateRecursive(args.AssemblyManager, interfaceType),
                             DependencyPartHelpers.Create(args.AssemblyManager, metadata, location)
                             ));

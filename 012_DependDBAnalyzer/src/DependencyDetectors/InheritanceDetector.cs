@@ -8,7 +8,7 @@ namespace DependDB.Analyzer.DependencyDetectors
 {
     /// <summary>
     /// Exported through MEF as an IDependencyDetector, so it is picked up by composition without
-    /// being referenced directly; reports one Inherits dependency per base class that resolves.
+    /// being referenced directly; reports one Inheritance dependency per base class that resolves.
     /// </summary>
     [Export(typeof(IDependencyDetector))]
     public class InheritanceDetector : DependencyDetector
@@ -35,7 +35,7 @@ namespace DependDB.Analyzer.DependencyDetectors
                 // dependency is recorded for them.
                 if (baseClass.ResolveType(out baseType))
                 {
-                    RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.Inherits,
+                    RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.Inheritance,
                         DependencyPartHelpers.CreateRecursive(args.AssemblyManager, baseType),
                         DependencyPartHelpers.Create(args.AssemblyManager, metadata, loc)));
                 }

@@ -7,7 +7,7 @@ using System.ComponentModel.Composition;
 namespace DependDB.Analyzer.DependencyDetectors
 {
     /// <summary>
-    /// Reports InstantiatesType for newobj, newarr and initobj; all three route through
+    /// Reports Instantiation for newobj, newarr and initobj; all three route through
     /// Instantiation so they share the same dependency shape.
     /// </summary>
     [Export(typeof(IDependencyDetector))]
@@ -28,7 +28,7 @@ namespace DependDB.Analyzer.DependencyDetectors
         /// </summary>
         private void Instantiation(ITypeDefinition instantiatedType, IOperation metadata, MetadataEventArgs args)
         {
-            RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.InstantiatesType,
+            RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.Instantiation,
                         DependencyPartHelpers.CreateRecursive(args.AssemblyManager, instantiatedType),
                         DependencyPartHelpers.Create(args, SourceLocationHelpers.GetSourceLocation(args, metadata))));
         }

@@ -7,7 +7,7 @@ using System.ComponentModel.Composition;
 namespace DependDB.Analyzer.DependencyDetectors
 {
     /// <summary>
-    /// Only isinst is handled here; castclass does not produce a Casts dependency in this detector.
+    /// Only isinst is handled here; castclass does not produce an IsInst dependency in this detector.
     /// </summary>
     [Export(typeof(IDependencyDetector))]
     public class IsInstDetector : DependencyDetector
@@ -25,11 +25,11 @@ namespace DependDB.Analyzer.DependencyDetectors
             ArgumentUtility.CheckNotNull("args", args);
 
             ITypeDefinition resolvedType;
-            // The isinst operand is the target type reference; if it does not resolve, no Casts
+            // The isinst operand is the target type reference; if it does not resolve, no IsInst
             // dependency is raised.
             if (((ITypeReference)metadata.Value).ResolveType(out resolvedType))
             {
-                RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.Casts,
+                RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.IsInst,
                     DependencyPartHelpers.CreateRecursive(args.AssemblyManager, resolvedType),
                     DependencyPartHelpers.Create(args, SourceLocationHelpers.GetSourceLocation(args, metadata))
                     ));

@@ -7,7 +7,7 @@ using System.ComponentModel.Composition;
 namespace DependDB.Analyzer.DependencyDetectors
 {
     /// <summary>
-    /// Records a Uses dependency from the method that declares a local to the local's type.
+    /// Records a LocalVariableDefinition dependency from the method that declares a local to the local's type.
     /// </summary>
     [Export(typeof(IDependencyDetector))]
     public class LocalVariableDetector : DependencyDetector
@@ -28,7 +28,7 @@ namespace DependDB.Analyzer.DependencyDetectors
             {
                 // The dependent side is the owning method, not the local itself, while the
                 // location is still taken from the local definition.
-                RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.Uses,
+                RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.LocalVariableDefinition,
                     DependencyPartHelpers.CreateRecursive(args.AssemblyManager, definedType),
                     DependencyPartHelpers.Create(args.AssemblyManager, metadata.MethodDefinition,
                     SourceLocationHelpers.GetSourceLocation(args, metadata))));

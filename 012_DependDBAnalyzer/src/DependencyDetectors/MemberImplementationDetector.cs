@@ -42,8 +42,8 @@ namespace DependDB.Analyzer.DependencyDetectors
         }
 
         /// <summary>
-        /// Raises ImplementsMember for each given member whose type kind is Unknown; members with
-        /// any other type kind produce nothing.
+        /// Raises MemberImplementation for each given member whose type kind is known; members of
+        /// an Unknown type kind produce nothing.
         /// </summary>
         private void MemberImplementation(IEnumerable<IMethodDefinition> members, IMethodDefinition metadata, MetadataEventArgs args)
         {
@@ -55,9 +55,9 @@ namespace DependDB.Analyzer.DependencyDetectors
                 // The implemented member is given SourceLocation.Dummy; only the implementing
                 // method carries a real location.
                 member = DependencyPartHelpers.Create(args.AssemblyManager, implicitMember, SourceLocation.Dummy);
-                if (TypeTypeEnum.Unknown == member.typeType)
+                if (TypeTypeEnum.Unknown != member.typeType)
                 {
-                    RaiseDependencyFound(args, DependencyHelpers.Create(DependencyType.ImplementsMember,
+                    RaiseDependencyFound(args, DependencyHelpers.Create(DependencyType.MemberImplementation,
                         member,
                         DependencyPartHelpers.Create(args.AssemblyManager, metadata, loc)
                         ));

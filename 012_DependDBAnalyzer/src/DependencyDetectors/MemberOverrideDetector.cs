@@ -9,7 +9,7 @@ using System.ComponentModel.Composition;
 namespace DependDB.Analyzer.DependencyDetectors
 {
     /// <summary>
-    /// Reports Overrides both for implicit overrides of base class virtuals and for explicit
+    /// Reports MemberOverride both for implicit overrides of base class virtuals and for explicit
     /// overrides from the method-impl table.
     /// </summary>
     [Export(typeof(IDependencyDetector))]
@@ -35,7 +35,7 @@ namespace DependDB.Analyzer.DependencyDetectors
 
             if ((IMethodDefinition)Dummy.Method != implicitOverride)
             {
-                RaiseDependencyFound(args, DependencyHelpers.Create(DependencyType.Overrides,
+                RaiseDependencyFound(args, DependencyHelpers.Create(DependencyType.MemberOverride,
                     DependencyPartHelpers.Create(args.AssemblyManager, implicitOverride, SourceLocation.Dummy),
                     methodPart));
             }
@@ -49,7 +49,7 @@ namespace DependDB.Analyzer.DependencyDetectors
                 // implicit override above has no such check.
                 if (TypeTypeEnum.Unknown != baseMethod.typeType)
                 {
-                    RaiseDependencyFound(args, DependencyHelpers.Create(DependencyType.Overrides,
+                    RaiseDependencyFound(args, DependencyHelpers.Create(DependencyType.MemberOverride,
                         baseMethod,
                         methodPart));
                 }

@@ -18,7 +18,7 @@ namespace DependDB.Analyzer.DependencyDetectors
 
         protected override Base.DependencyType DependencyType
         {
-            get { return Base.DependencyType.CallsMethod; }
+            get { return Base.DependencyType.MethodCall; }
         }
     }
 }

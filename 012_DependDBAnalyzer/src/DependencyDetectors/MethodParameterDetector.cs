@@ -8,7 +8,7 @@ using System.Linq;
 namespace DependDB.Analyzer.DependencyDetectors
 {
     /// <summary>
-    /// Reports one MethodParametersType dependency per parameter whose type resolves; a method with
+    /// Reports one MethodParameter dependency per parameter whose type resolves; a method with
     /// no parameters reports nothing.
     /// </summary>
     [Export(typeof(IDependencyDetector))]
@@ -35,7 +35,7 @@ namespace DependDB.Analyzer.DependencyDetectors
                 if (paramType.ResolveType(out resolvedType))
                 {
                     RaiseDependenciesFound(args, DependencyHelpers.Create(
-                        DependencyType.MethodParametersType,
+                        DependencyType.MethodParameter,
                         DependencyPartHelpers.CreateRecursive(args.AssemblyManager, resolvedType),
                         DependencyPartHelpers.Create(args.AssemblyManager, metadata, loc)));
                 }

@@ -8,8 +8,8 @@ using System.Linq;
 namespace DependDB.Analyzer.DependencyDetectors
 {
     /// <summary>
-    /// Reports the property's own type as PropertyType, then each indexer parameter type as
-    /// PropertyParameter.
+    /// Reports the property's own type as PropertyDefinition, then each indexer parameter type as
+    /// PropertyParameterDefinition.
     /// </summary>
     [Export(typeof(IDependencyDetector))]
     public class PropertyDefinitionDetector : DependencyDetector
@@ -30,7 +30,7 @@ namespace DependDB.Analyzer.DependencyDetectors
             if (metadata.Type.ResolveType(out resolvedType))
             {
                 RaiseDependenciesFound(args,
-                    DependencyHelpers.Create(DependencyType.PropertyType,
+                    DependencyHelpers.Create(DependencyType.PropertyDefinition,
                     DependencyPartHelpers.CreateRecursive(args.AssemblyManager, resolvedType),
                     DependencyPartHelpers.Create(args.AssemblyManager, metadata, SourceLocationHelpers.GetSourceLocation(args, metadata))
                     )
@@ -44,7 +44,7 @@ namespace DependDB.Analyzer.DependencyDetectors
                 if (type.ResolveType(out parameterType))
                 {
                     RaiseDependenciesFound(args,
-                        DependencyHelpers.Create(DependencyType.PropertyParameter,
+                        DependencyHelpers.Create(DependencyType.PropertyParameterDefinition,
                         DependencyPartHelpers.CreateRecursive(args.AssemblyManager, parameterType),
                         DependencyPartHelpers.Create(args.AssemblyManager, metadata, SourceLocationHelpers.GetSourceLocation(args, metadata))
                         )

@@ -6,7 +6,7 @@ namespace DependDB.Analyzer.DependencyDetectors
 {
     /// <summary>
     /// Handles the call opcode, which also covers non-virtual instance calls, so those are recorded
-    /// as CallsStaticMethod too.
+    /// as StaticMethodCall too.
     /// </summary>
     [Export(typeof(Base.IDependencyDetector))]
     public class StaticMethodCallDetector : BaseMethodCallDetector
@@ -18,7 +18,7 @@ namespace DependDB.Analyzer.DependencyDetectors
 
         protected override Base.DependencyType DependencyType
         {
-            get { return Base.DependencyType.CallsStaticMethod; }
+            get { return Base.DependencyType.StaticMethodCall; }
         }
     }
 }

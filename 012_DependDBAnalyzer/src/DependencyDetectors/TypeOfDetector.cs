@@ -35,7 +35,7 @@ namespace DependDB.Analyzer.DependencyDetectors
 			// A type that cannot be resolved produces no dependency record.
 			if (Resolver.ResolveType(typeReference, out foundType))
 			{
-				RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.UsesType,
+				RaiseDependenciesFound(args, DependencyHelpers.Create(DependencyType.TypeOf,
 				                                                      DependencyPartHelpers.CreateRecursive(args.AssemblyManager, foundType),
 				                                                      DependencyPartHelpers.Create(args, SourceLocationHelpers.GetSourceLocation(args, metadata))
 				                       )

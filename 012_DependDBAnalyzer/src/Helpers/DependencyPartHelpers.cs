@@ -272,7 +272,7 @@ namespace DependDB.Analyzer.Helpers
              {
                  assemblyRef = assemblyRef,
                  assemblyName = assemblyRef > 0 ? assemblyManager[assemblyRef].name : null,
-                 typeType = TypeTypeEnum.Module,
+                 typeType = TypeTypeEnum.Assembly,
                  fullyQualifiedTypeName = "",
                  GenericTypeParameters = null,
                  sourceFile = SourceLocation.Dummy.File,

@@ -17,7 +17,7 @@ namespace DependDB.Analyzer.Helpers
     private static readonly HashSet<ITypeReference> s_unresolvableTypes = new HashSet<ITypeReference> ();
     private static readonly HashSet<IMethodReference> s_unresolvableMethods = new HashSet<IMethodReference> ();
 
-    public static bool ResolveType(ITypeReference typeReference, out ITypeDefinition typeDefinition)
+    public static bool ResolveType(this ITypeReference typeReference, out ITypeDefinition typeDefinition)
     {
       ArgumentUtility.CheckNotNull ("typeReference", typeReference);
 
@@ -40,7 +40,7 @@ namespace DependDB.Analyzer.Helpers
     }
 
 
-    public static bool ResolveType(INamedTypeReference typeReference, out INamedTypeDefinition typeDefinition)
+    public static bool ResolveType(this INamedTypeReference typeReference, out INamedTypeDefinition typeDefinition)
     {
       ArgumentUtility.CheckNotNull ("typeReference", typeReference);
 
@@ -87,7 +87,7 @@ namespace DependDB.Analyzer.Helpers
     /// Unresolvable methods are silently dropped (after their one warning), so the result can be
     /// shorter than the input.
     /// </summary>
-    public static IEnumerable<IMethodDefinition> ResolveMethods (IEnumerable<IMethodReference> references)
+    public static IEnumerable<IMethodDefinition> ResolveMethods (this IEnumerable<IMethodReference> references)
     {
       var definitions = new List<IMethodDefinition>();
 
