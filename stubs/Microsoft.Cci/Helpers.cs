@@ -113,11 +113,6 @@ namespace Microsoft.Cci
         {
             return StringComparer.OrdinalIgnoreCase.GetHashCode(Name.Value) ^ Version.GetHashCode();
         }
-
-        public override string ToString()
-        {
-            return string.Format("{0}, Version={1}, Culture={2}", Name.Value, Version, Culture.Length == 0 ? "neutral" : Culture);
-        }
     }
 
     public static class TypeHelper

@@ -318,7 +318,7 @@ namespace Microsoft.Cci
         ISourceDocument SourceDocument { get; }
     }
 
-    public interface IPrimarySourceLocation : ISourceLocation
+    public interface IPrimarySourceLocation
     {
         int StartLine { get; }
         ISourceDocument PrimarySourceDocument { get; }

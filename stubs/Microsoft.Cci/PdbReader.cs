@@ -82,7 +82,6 @@ namespace Microsoft.Cci
             public int StartColumn { get; private set; }
             public IDocument Document { get; private set; }
             public ISourceDocument PrimarySourceDocument { get { return (ISourceDocument)Document; } }
-            public ISourceDocument SourceDocument { get { return PrimarySourceDocument; } }
 
             public override bool Equals(object obj)
             {

@@ -380,10 +380,5 @@ namespace Microsoft.Cci.CecilModel
         {
             return Def.MainModule.GetTypes().Select(t => (INamedTypeDefinition)Model.Type(t));
         }
-
-        public override string ToString()
-        {
-            return AssemblyIdentity.ToString();
-        }
     }
 }

@@ -38,7 +38,9 @@ namespace Microsoft.Cci.CecilModel
         {
             if (type == null)
                 return null;
-            return Get(type, () =>
+            // Cecil makes a new reference for each typeof in an attribute blob; one wrapper serves all references to a type.
+            var key = type.GetType() == typeof(TypeReference) ? (object)(type.Scope.Name + "|" + type.FullName) : type;
+            return Get(key, () =>
             {
                 var definition = type as TypeDefinition;
                 if (definition != null)

@@ -9,6 +9,8 @@ using DependDB.Util.MethodSignatures;
 using DependDB.Xml;
 using DependDB.Xml.Report;
 using DependDB.Xml.UniqueSignatureBuilders;
+using TalkBack;
+using TalkBack.Brokers.Delegate;
 using Xunit;
 
 namespace DependDB.Tests.Analyzer
@@ -74,6 +76,22 @@ namespace DependDB.Tests.Analyzer
             var withinProject = Analyze(Root, "SampleLib", "SampleApp").Dependencies.Where(d => d.Referenced.assemblyName == "SampleApp").ToList();
             Assert.Equal("Inheritance SampleApp.Consumer SampleApp.Special", string.Join(" ", withinProject.Select(d =>
                 d.Dependents[0].dependencyType + " " + d.Referenced.fullyQualifiedTypeName + " " + d.Dependents[0].fullyQualifiedTypeName)));
+        }
+
+        [Fact]
+        public void WarnsThroughTheSenderAboutTypesItCannotResolveAndSkipsThem()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "DependDB.AnalyzerTests"));
+            var assembly = new FileInfo(Path.Combine(folder.FullName, "SampleApp.dll"));
+            File.Copy(ProjectAssemblies[0].FullName, assembly.FullName, true);
+            var warnings = new List<string>();
+            var sender = new DelegateMessageBroker(m => { if (m.Severity == MessageSeverity.Warning) warnings.Add(m.Text); });
+
+            var report = new DependDB.Analyzer.Analyzer(new AssemblyNameFilter(new[] { "SampleLib" }, new string[0]), sender)
+                .Analyze(new[] { assembly }, new[] { folder }, Root);
+
+            Assert.Empty(report.Dependencies);
+            Assert.Equal(1, warnings.Count(w => w == "Could not resolve type 'SampleLib.Widget'!"));
         }
 
         [Fact]
