@@ -33,6 +33,7 @@ namespace DependDB.Web
 
         protected MappingRepository()
         {
+            MappingConfig.RegisterMappings();
             _repositoryType = _repository.GetType();
         }
 
