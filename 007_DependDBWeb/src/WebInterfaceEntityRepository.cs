@@ -191,7 +191,7 @@ namespace DependDB.Web
             // names read below. Single throws unless GetRowCounts returns exactly one row.
             var u = Db
                 .Query(
-                    @"SELECT Projects as ProjectCount, Branches as BranchCount, Versions as VersionCount, Assemblies as AssemblyCount, Parts as DependencyPartCount
+                    @"SELECT Projects as ""ProjectCount"", Branches as ""BranchCount"", Versions as ""VersionCount"", Assemblies as ""AssemblyCount"", Parts as ""DependencyPartCount""
             FROM GetRowCounts(@ProjectId, @BranchId, @VersionId)",
                     new RowCountInfoParams(rowCountInfo.ProjectId, rowCountInfo.BranchId, rowCountInfo.VersionId))
                 .Single();
