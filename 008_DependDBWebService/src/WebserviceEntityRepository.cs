@@ -245,8 +245,7 @@ namespace DependDB.WebService
         }
 
         /// <summary>
-        /// Dapper calls this once per row. Nullable joins (rt, rm, dt, dm) can arrive as null when
-        /// the part has no type or member, and they are assigned as they come.
+        /// The 11 row types for Dapper's multi-map, in the order of c_selects and of Map's parameters.
         /// </summary>
         private static readonly Type[] c_types = { typeof(DependencyEntity), typeof(DependencyPartEntity), typeof(AssemblyEntity), typeof(TypeEntity), typeof(MemberEntity),
             typeof(DependencyPartEntity), typeof(AssemblyEntity), typeof(TypeEntity), typeof(MemberEntity), typeof(DependencyTypeEntity), typeof(DependencyCategoryEntity) };
@@ -257,6 +256,10 @@ namespace DependDB.WebService
                 (DependencyPartEntity)o[5], (AssemblyEntity)o[6], (TypeEntity)o[7], (MemberEntity)o[8], (DependencyTypeEntity)o[9], (DependencyCategoryEntity)o[10]);
         }
 
+        /// <summary>
+        /// Dapper calls this once per row. Nullable joins (rt, rm, dt, dm) can arrive as null when
+        /// the part has no type or member, and they are assigned as they come.
+        /// </summary>
         private static DependencyEntity Map(DependencyEntity d, DependencyPartEntity rp, AssemblyEntity ra, TypeEntity rt, MemberEntity rm, DependencyPartEntity dp, AssemblyEntity da, TypeEntity dt, MemberEntity dm, DependencyTypeEntity t, DependencyCategoryEntity c)
         {
             rp.Assembly = ra;
