@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel.Web;
+using System.Text;
+using System.Threading;
+using DependDB.HealthMonitor.Configuration;
+using DependDB.Tests.WebService;
+using DependDB.WebService;
+using Xunit;
+
+namespace DependDB.Tests.HealthMonitor
+{
+  /// <summary>
+  /// HealthMonitor over the rows of WebServiceData, queried through DependDBService in a WebServiceHost on
+  /// 127.0.0.1. The section is read once per AppDomain, so each run gets a domain of its own whose config
+  /// file holds the given healthMonitor section and mails to an SmtpSink (Mono's SmtpClient ignores the
+  /// pickup-directory setting).
+  /// </summary>
+  public class HealthMonitorTests : IClassFixture<WebServiceData>, IDisposable
+  {
+    private const string Url = "http://127.0.0.1:8090/";
+    private const string Type = "assemblyName=\"WsTest.Lib\" fullyQualifiedTypeName=\"WsTest.Lib.Base\"";
+
+    private readonly WebServiceHost _host = new WebServiceHost(typeof(DependDBService), new Uri(Url));
+    private readonly string _config = Path.GetTempFileName();
+    private readonly SmtpSink _smtp = new SmtpSink();
+
+    public HealthMonitorTests ()
+    {
+      _host.Open();
+    }
+
+    [Fact]
+    public void EveryConfiguredQueryRunsOnce_InOrder_AndAllFastAndFineSendsNoMail ()
+    {
+      var queryStrings = Run(Url, "00:01:00", "00:01:00",
+          "<countQuery name='c1' " + Type + " projectCap='2' /><countQuery name='c2' resultType='Json' " + Type + " dependencyCap='3' />",
+          "<membersSummaryQueries><membersSummaryQuery name='m' " + Type + " members='Method|" + WebServiceData.Do + "' /></membersSummaryQueries>"
+          + "<typeSummaryQueries><typeSummaryQuery name='t' resultType='Json' " + Type + " /></typeSummaryQueries>",
+          "<memberDetailQueries><memberDetailQuery name='m' " + Type + " memberType='Method' memberSignature='" + WebServiceData.Do + "' /></memberDetailQueries>"
+          + "<typeDetailQueries><typeDetailQuery name='t' " + Type + " /></typeDetailQueries>");
+
+      // Count, type summary, members summary, type detail, member detail; an unset cap drops its parameter.
+      Assert.Equal(new[]
+      {
+        "xml/count?an=WsTest.Lib&fqtn=WsTest.Lib.Base&pc=2",
+        "json/count?an=WsTest.Lib&fqtn=WsTest.Lib.Base&dc=3",
+        "json/typesummary?an=WsTest.Lib&fqtn=WsTest.Lib.Base",
+        "xml/memberssummary?an=WsTest.Lib&fqtn=WsTest.Lib.Base&members=Method|System.Void WsTestDo()",
+        "xml/typedetail?an=WsTest.Lib&fqtn=WsTest.Lib.Base",
+        "xml/memberdetail?an=WsTest.Lib&fqtn=WsTest.Lib.Base&mt=Method&ms=System.Void WsTestDo()",
+      }, queryStrings);
+      Assert.Equal(queryStrings.Length, (int) _domain.GetData("executed"));
+      Assert.Empty(Mails());
+    }
+
+    [Fact]
+    public void ASlowQueryIsAWarning_AFailedOneAnError_MailedTogether ()
+    {
+      // Any query takes longer than 0s; a members list without signature is an error of the service (HTTP 500).
+      Run(Url, "00:00:00", "00:01:00", "<countQuery name='c' " + Type + " />",
+          "<membersSummaryQueries><membersSummaryQuery name='bad' " + Type + " members='Method' /></membersSummaryQueries>", "");
+
+      var mail = Mails().Single();
+      Assert.Contains("Subject: DependDB.HealthMonitor (on " + Environment.MachineName + "): ERROR", mail);
+      Assert.Contains("To: admin@localhost", mail);
+      Assert.Contains("Cc: ops@localhost", mail);
+      Assert.Contains("<h3>1 warning occurred: </h3><div><ul><li>The query 'xml/count?an=WsTest.Lib&fqtn=WsTest.Lib.Base' took ", mail);
+      Assert.Contains("exceeded the warning threshold of 0s</li>", mail);
+      Assert.Contains("<h3>1 error occurred: </h3><div><ul><li><b>HealthMonitorException:</b> Error while querying 'xml/memberssummary?an=WsTest.Lib&fqtn=WsTest.Lib.Base&members=Method': <ul><li><b>WebException:</b> ", mail);
+      Assert.Contains("500", mail);
+    }
+
+    [Fact]
+    public void ServiceDown_EveryQueryIsAnError ()
+    {
+      _host.Close();
+      Run(Url.TrimEnd('/'), "00:01:00", "00:01:00", "<countQuery name='c' " + Type + " />",
+          "<typeSummaryQueries><typeSummaryQuery name='t' " + Type + " /></typeSummaryQueries>", "");
+
+      var mail = Mails().Single();
+      Assert.Contains("): ERRORS", mail);
+      Assert.Contains("<h3>2 errors occurred: </h3>", mail);
+      Assert.Contains("Error while querying 'xml/typesummary?an=WsTest.Lib&fqtn=WsTest.Lib.Base': ", mail);
+    }
+
+    private AppDomain _domain;
+
+    /// <summary>
+    /// Runs the configured queries with ExecuteNext until it returns false, then SendReport; returns the
+    /// query strings the configuration builds.
+    /// </summary>
+    private string[] Run (string baseServiceUrl, string countThreshold, string otherThreshold, string countQueries, string summaryQueries, string detailQueries)
+    {
+      File.WriteAllText(_config, "<configuration><configSections><sectionGroup name='dependDb'><section name='healthMonitor' type='"
+          + typeof(HealthMonitorConfiguration).AssemblyQualifiedName + "' /></sectionGroup></configSections>"
+          + "<dependDb><healthMonitor baseServiceUrl='" + baseServiceUrl + "'><notificationAddresses>"
+          + "<add address='admin@localhost' type='To' /><add address='ops@localhost' type='Cc' /></notificationAddresses>"
+          + "<countQueries warningThreshold='" + countThreshold + "'>" + countQueries + "</countQueries>"
+          + "<summaryQueries warningThreshold='" + otherThreshold + "'>" + summaryQueries + "</summaryQueries>"
+          + "<detailQueries warningThreshold='" + otherThreshold + "'>" + detailQueries + "</detailQueries></healthMonitor></dependDb>"
+          + "<system.net><mailSettings><smtp from='healthmonitor@localhost'><network host='127.0.0.1' port='" + _smtp.Port + "' />"
+          + "</smtp></mailSettings></system.net></configuration>");
+
+      var setup = AppDomain.CurrentDomain.SetupInformation;
+      setup.ConfigurationFile = _config;
+      _domain = AppDomain.CreateDomain("HealthMonitor", null, setup);
+      _domain.DoCallBack(RunInDomain);
+      return (string[]) _domain.GetData("queryStrings");
+    }
+
+    private static void RunInDomain ()
+    {
+      var domain = AppDomain.CurrentDomain;
+      domain.SetData("queryStrings", HealthMonitorConfiguration.Settings.AllQueries.Select(q => q.QueryString).ToArray());
+      var monitor = new DependDB.HealthMonitor.HealthMonitor();
+      var executed = 0;
+      while (monitor.ExecuteNext())
+        executed++;
+      Assert.False(monitor.ExecuteNext());
+      monitor.SendReport();
+      domain.SetData("executed", executed);
+    }
+
+    private string[] Mails ()
+    {
+      lock (_smtp.Mails)
+        return _smtp.Mails.ToArray();
+    }
+
+    public void Dispose ()
+    {
+      if (_domain != null)
+        AppDomain.Unload(_domain);
+      _host.Close();
+      _smtp.Listener.Stop();
+      File.Delete(_config);
+    }
+
+    /// <summary>
+    /// Answers SMTP on a free port of 127.0.0.1 and keeps the DATA of each mail.
+    /// </summary>
+    private class SmtpSink
+    {
+      public readonly TcpListener Listener = new TcpListener(IPAddress.Loopback, 0);
+      public readonly List<string> Mails = new List<string>();
+
+      public SmtpSink ()
+      {
+        Listener.Start();
+        new Thread(Serve) { IsBackground = true }.Start();
+      }
+
+      public int Port
+      {
+        get { return ((IPEndPoint) Listener.LocalEndpoint).Port; }
+      }
+
+      private void Serve ()
+      {
+        try
+        {
+          while (true)
+          {
+            using (var client = Listener.AcceptTcpClient())
+            {
+              var reader = new StreamReader(client.GetStream());
+              var writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" };
+              writer.WriteLine("220 localhost");
+              for (var line = reader.ReadLine(); line != null && !line.StartsWith("QUIT"); line = reader.ReadLine())
+              {
+                if (line.StartsWith("DATA"))
+                {
+                  writer.WriteLine("354 end with .");
+                  var mail = new StringBuilder();
+                  for (var dataLine = reader.ReadLine(); dataLine != "."; dataLine = reader.ReadLine())
+                    mail.AppendLine(dataLine);
+                  lock (Mails)
+                    Mails.Add(mail.ToString());
+                }
+                writer.WriteLine("250 ok");
+              }
+              writer.WriteLine("221 bye");
+            }
+          }
+        }
+        catch (Exception) // the listener stopped
+        {
+        }
+      }
+    }
+  }
+}
