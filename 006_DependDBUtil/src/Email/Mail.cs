@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Mail;
+using System.Text;
 
 namespace DependDB.Util.Email {
 	/// <summary>
@@ -9,7 +10,9 @@ namespace DependDB.Util.Email {
 	/// both To and CC are empty.
 	/// </summary>
 	public class Mail {
-		private readonly MailMessage _message = new MailMessage();
+		// UTF-8 is sent base64-encoded in lines of 76, so a body on one long line (an HTML report)
+		// stays within SMTP's limit of 1000 characters a line.
+		private readonly MailMessage _message = new MailMessage { BodyEncoding = Encoding.UTF8 };
 
 		public string Subject {
 			get { return _message.Subject; }

@@ -34,15 +34,16 @@ namespace DependDB.Tests.HealthMonitor
       _host.Open();
     }
 
+    private const string CountQueries = "<countQuery name='c1' " + Type + " projectCap='2' /><countQuery name='c2' resultType='Json' " + Type + " dependencyCap='3' />";
+    private const string SummaryQueries = "<membersSummaryQueries><membersSummaryQuery name='m' " + Type + " members='Method|" + WebServiceData.Do + "' /></membersSummaryQueries>"
+        + "<typeSummaryQueries><typeSummaryQuery name='t' resultType='Json' " + Type + " /></typeSummaryQueries>";
+    private const string DetailQueries = "<memberDetailQueries><memberDetailQuery name='m' " + Type + " memberType='Method' memberSignature='" + WebServiceData.Do + "' /></memberDetailQueries>"
+        + "<typeDetailQueries><typeDetailQuery name='t' " + Type + " /></typeDetailQueries>";
+
     [Fact]
     public void EveryConfiguredQueryRunsOnce_InOrder_AndAllFastAndFineSendsNoMail ()
     {
-      var queryStrings = Run(Url, "00:01:00", "00:01:00",
-          "<countQuery name='c1' " + Type + " projectCap='2' /><countQuery name='c2' resultType='Json' " + Type + " dependencyCap='3' />",
-          "<membersSummaryQueries><membersSummaryQuery name='m' " + Type + " members='Method|" + WebServiceData.Do + "' /></membersSummaryQueries>"
-          + "<typeSummaryQueries><typeSummaryQuery name='t' resultType='Json' " + Type + " /></typeSummaryQueries>",
-          "<memberDetailQueries><memberDetailQuery name='m' " + Type + " memberType='Method' memberSignature='" + WebServiceData.Do + "' /></memberDetailQueries>"
-          + "<typeDetailQueries><typeDetailQuery name='t' " + Type + " /></typeDetailQueries>");
+      var queryStrings = Run(Url, "00:01:00", "00:01:00", CountQueries, SummaryQueries, DetailQueries);
 
       // Count, type summary, members summary, type detail, member detail; an unset cap drops its parameter.
       Assert.Equal(new[]
@@ -55,7 +56,7 @@ namespace DependDB.Tests.HealthMonitor
         "xml/memberdetail?an=WsTest.Lib&fqtn=WsTest.Lib.Base&mt=Method&ms=System.Void WsTestDo()",
       }, queryStrings);
       Assert.Equal(queryStrings.Length, (int) _domain.GetData("executed"));
-      Assert.Empty(Mails());
+      Assert.Empty(_smtp.Mails);
     }
 
     [Fact]
@@ -65,27 +66,29 @@ namespace DependDB.Tests.HealthMonitor
       Run(Url, "00:00:00", "00:01:00", "<countQuery name='c' " + Type + " />",
           "<membersSummaryQueries><membersSummaryQuery name='bad' " + Type + " members='Method' /></membersSummaryQueries>", "");
 
-      var mail = Mails().Single();
-      Assert.Contains("Subject: DependDB.HealthMonitor (on " + Environment.MachineName + "): ERROR", mail);
-      Assert.Contains("To: admin@localhost", mail);
-      Assert.Contains("Cc: ops@localhost", mail);
-      Assert.Contains("<h3>1 warning occurred: </h3><div><ul><li>The query 'xml/count?an=WsTest.Lib&fqtn=WsTest.Lib.Base' took ", mail);
-      Assert.Contains("exceeded the warning threshold of 0s</li>", mail);
-      Assert.Contains("<h3>1 error occurred: </h3><div><ul><li><b>HealthMonitorException:</b> Error while querying 'xml/memberssummary?an=WsTest.Lib&fqtn=WsTest.Lib.Base&members=Method': <ul><li><b>WebException:</b> ", mail);
-      Assert.Contains("500", mail);
+      var mail = _smtp.Mails.Single();
+      Assert.Contains("Subject: DependDB.HealthMonitor (on " + Environment.MachineName + "): ERROR\r\n", mail.Key);
+      Assert.Contains("To: admin@localhost", mail.Key);
+      Assert.Contains("Cc: ops@localhost", mail.Key);
+      Assert.Contains("text/html", mail.Key);
+      Assert.StartsWith("<h3>1 error occurred: </h3><div><ul><li><b>HealthMonitorException:</b> Error while querying "
+          + "'xml/memberssummary?an=WsTest.Lib&fqtn=WsTest.Lib.Base&members=Method': <ul><li><b>WebException:</b> ", mail.Value);
+      Assert.Contains("(500) Internal Server Error.</li></ul></li></ul></div>"
+          + "<h3>1 warning occurred: </h3><div><ul><li>The query 'xml/count?an=WsTest.Lib&fqtn=WsTest.Lib.Base' took ", mail.Value);
+      Assert.EndsWith("exceeded the warning threshold of 0s</li></ul></div>", mail.Value);
     }
 
     [Fact]
     public void ServiceDown_EveryQueryIsAnError ()
     {
       _host.Close();
-      Run(Url.TrimEnd('/'), "00:01:00", "00:01:00", "<countQuery name='c' " + Type + " />",
-          "<typeSummaryQueries><typeSummaryQuery name='t' " + Type + " /></typeSummaryQueries>", "");
+      Run(Url.TrimEnd('/'), "00:01:00", "00:01:00", CountQueries, SummaryQueries, DetailQueries);
 
-      var mail = Mails().Single();
-      Assert.Contains("): ERRORS", mail);
-      Assert.Contains("<h3>2 errors occurred: </h3>", mail);
-      Assert.Contains("Error while querying 'xml/typesummary?an=WsTest.Lib&fqtn=WsTest.Lib.Base': ", mail);
+      // The report is one line of HTML, longer than SMTP allows for a line: the sink takes it only encoded.
+      var mail = _smtp.Mails.Single();
+      Assert.Contains("): ERRORS\r\n", mail.Key);
+      Assert.StartsWith("<h3>6 errors occurred: </h3>", mail.Value);
+      Assert.Contains("<li><b>HealthMonitorException:</b> Error while querying 'xml/typedetail?an=WsTest.Lib&fqtn=WsTest.Lib.Base': ", mail.Value);
     }
 
     private AppDomain _domain;
@@ -126,12 +129,6 @@ namespace DependDB.Tests.HealthMonitor
       domain.SetData("executed", executed);
     }
 
-    private string[] Mails ()
-    {
-      lock (_smtp.Mails)
-        return _smtp.Mails.ToArray();
-    }
-
     public void Dispose ()
     {
       if (_domain != null)
@@ -142,12 +139,13 @@ namespace DependDB.Tests.HealthMonitor
     }
 
     /// <summary>
-    /// Answers SMTP on a free port of 127.0.0.1 and keeps the DATA of each mail.
+    /// Answers SMTP on a free port of 127.0.0.1 and keeps the header and the (base64-decoded) body of each
+    /// mail; like a strict server it refuses a mail with a line longer than 1000 characters.
     /// </summary>
     private class SmtpSink
     {
       public readonly TcpListener Listener = new TcpListener(IPAddress.Loopback, 0);
-      public readonly List<string> Mails = new List<string>();
+      public readonly List<KeyValuePair<string, string>> Mails = new List<KeyValuePair<string, string>>();
 
       public SmtpSink ()
       {
@@ -173,16 +171,23 @@ namespace DependDB.Tests.HealthMonitor
               writer.WriteLine("220 localhost");
               for (var line = reader.ReadLine(); line != null && !line.StartsWith("QUIT"); line = reader.ReadLine())
               {
+                var reply = "250 ok";
                 if (line.StartsWith("DATA"))
                 {
                   writer.WriteLine("354 end with .");
-                  var mail = new StringBuilder();
+                  var data = new StringBuilder();
                   for (var dataLine = reader.ReadLine(); dataLine != "."; dataLine = reader.ReadLine())
-                    mail.AppendLine(dataLine);
-                  lock (Mails)
-                    Mails.Add(mail.ToString());
+                  {
+                    data.Append(dataLine).Append("\r\n");
+                    if (dataLine.Length > 1000)
+                      reply = "500 line too long";
+                  }
+                  var parts = data.ToString().Split(new[] { "\r\n\r\n" }, 2, StringSplitOptions.None);
+                  if (reply == "250 ok")
+                    Mails.Add(new KeyValuePair<string, string>(parts[0] + "\r\n", parts[0].Contains("base64")
+                        ? Encoding.UTF8.GetString(Convert.FromBase64String(parts[1])) : parts[1].TrimEnd()));
                 }
-                writer.WriteLine("250 ok");
+                writer.WriteLine(reply);
               }
               writer.WriteLine("221 bye");
             }
