@@ -13,7 +13,6 @@ using DependDB.BuildProcessor.Base.Senders;
 using DependDB.BuildProcessor.Exceptions;
 using DependDB.BuildProcessor.Parameterized;
 using DependDB.Util;
-using DependDB.Util.Options;
 using DependDB.Xml;
 using DependDB.Xml.Builders;
 using DependDB.Xml.BuildProcessorConfig;
@@ -24,8 +23,13 @@ using TalkBack;
 using TalkBack.Brokers;
 using TalkBack.Brokers.Delegate;
 using BuildProcessorConfiguration = DependDB.Xml.BuildProcessorConfig.BuildProcessorConfiguration;
+using ReportGenerator = DependDB.Xml.BuildProcessorConfig.ReportGenerator;
+using Sender = DependDB.Xml.BuildProcessorConfig.Sender;
+using Parameter = DependDB.Xml.BuildProcessorConfig.Parameter;
+using Assembly = System.Reflection.Assembly;
 using log4net;
 using log4net.Config;
+using Mono.Options;
 
 namespace DependDB.BuildProcessor
 {
@@ -204,6 +208,7 @@ namespace DependDB.BuildProcessor
                 branch               = settings.ProjectBranch, 
                 version              = settings.ProjectVersion, 
                 retentionTimeInDays  = settings.RetentionTime,
+                retentionTimeInDaysSpecified = true,
                 sourceControlUrl     = settings.SourceControlUrlTemplate,
             };
             return project;

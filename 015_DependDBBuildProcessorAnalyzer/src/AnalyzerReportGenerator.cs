@@ -1,12 +1,13 @@
 #region using
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.IO;
-using System.Linq;
 using DependDB.Analyzer;
 using DependDB.BuildProcessor.Base;
 using DependDB.BuildProcessor.Base.ReportGenerators;
 using DependDB.Util;
 using DependDB.Xml.Report;
+using TalkBack.Brokers;
 #endregion
 
 namespace DependDB.BuildProcessor.Analyzer
@@ -25,22 +26,20 @@ namespace DependDB.BuildProcessor.Analyzer
         [Parameter("trackedReferenceFilter", Converter = typeof(AssemblyNameFilterConverter))]
         public AssemblyNameFilter AssemblyNameFilter { get; set; }
 
+        /// <summary>
+        /// The message sender the build processor exports; the analyzer reports through it.
+        /// </summary>
+        [Import(typeof(IMessageSender))]
+        private IMessageSender MessageSender { get; set; }
+
         #region Overrides of ReportGenerator
         /// <summary>
-        /// Generates a dependency report based on the build settings.
+        /// Generates a dependency report for the given project assemblies.
         /// </summary>
         /// <returns>The dependency report.</returns>
-        public override DependencyReport Generate()
+        protected override DependencyReport ExecuteInternal(IEnumerable<FileInfo> projectAssemblies, IEnumerable<DirectoryInfo> referencedAssemblyDirectories, string projectRoot)
         {
-            // The file and directory sequences are lazy LINQ queries, so the FileInfo and
-            // DirectoryInfo objects are built only when the analyzer enumerates them, not here.
-            var projectAssemblies = BuildGraph.Projects.Select(p => new FileInfo(p.AssemblyPath));
-            var referencedAssemblyDirectories = BuildGraph.ReferencedAssemblies.Select(r => new DirectoryInfo(r));
-            var projectRoot = BuildGraph.ProjectRoot;
-            // The analyzer is created inside the callback because it needs the value
-            // ExecuteDependencyTask passes in; the filter and project root are captured from this
-            // call.
-            return ExecuteDependencyTask(s => new global::DependDB.Analyzer.Analyzer(AssemblyNameFilter, s).Analyze(projectAssemblies, referencedAssemblyDirectories, projectRoot));
+            return new global::DependDB.Analyzer.Analyzer(AssemblyNameFilter, MessageSender).Analyze(projectAssemblies, referencedAssemblyDirectories, projectRoot);
         }
         #endregion
     }
