@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 
-using DependDB.Xml.v14;
 using DependDB.Database;
 using DependDB.Database.Entities;
 using DependDB.Receiver.DataProviders;

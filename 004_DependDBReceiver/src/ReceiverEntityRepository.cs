@@ -44,6 +44,8 @@ namespace DependDB.Receiver
 
         public void RebuildHelperTables()
         {
+            // The relevancy data that the web service's queries read is rebuilt by the database.
+            Db.Execute("RebuildAssemblyRelevancyStatus", commandType: System.Data.CommandType.StoredProcedure);
         }
 
         public void DeleteProjectAssemblyAssociations(int id)
@@ -134,7 +136,7 @@ namespace DependDB.Receiver
             {
                 // Defined assemblies are the ones being analyzed. Every other origin is treated as
                 // referenced, which affects dependency lookups in DatabaseLookupNecessary.
-                if (assembly.Origin == AssemblyOrigin.Defined)
+                if (assembly.Origin == AssemblyOrigin.OwnProject)
                 {
                     _analyzedAssemblies.Add(assembly);
                 }

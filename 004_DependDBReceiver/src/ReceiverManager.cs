@@ -91,14 +91,14 @@ namespace DependDB.Receiver
             new HtmlMailReportFormatter(),
             toAddresses,
             ccAddresses,
-            sendAsynchronously: true);
+            htmlMail: true);
 
         SmtpReporter<HtmlMailReportFormatter> adminReporter = new SmtpReporter<HtmlMailReportFormatter>(
             (w, e) => BuildTitle(w, e, data.Data.Project.name, data.Data.Project.branch, data.Data.Project.version, true),
             new HtmlMailReportFormatter(),
             ReceiverConfiguration.Settings.AdminEmails,
             Enumerable.Empty<string>(),
-            sendAsynchronously: true);
+            htmlMail: true);
 
         // The processor writes errors and warnings into the two reporters; everything below
         // decides the package's fate only from their state afterwards.

@@ -200,7 +200,7 @@ namespace DependDB.Receiver.DataProcessors
 
 				switch (dbAssembly.Origin)
 				{
-					case Xml.Enums.AssemblyOrigin.Claimed:
+					case Xml.Enums.AssemblyOrigin.OwnProject:
 						{
 							dbAssembly = _repo.FindOrInsert(dbAssembly);
 							if (_repo.LastFindOrInsertResult == FindOrInsertResult.Find)
@@ -237,7 +237,7 @@ namespace DependDB.Receiver.DataProcessors
 							_repo.FindOrInsert(projectVersionAssembly);
 						}
 						break;
-					case Xml.Enums.AssemblyOrigin.Unclaimed:
+					case Xml.Enums.AssemblyOrigin.OtherProject:
 						{
 							dbAssembly = _repo.FindOrInsert(dbAssembly);
 
@@ -387,7 +387,7 @@ namespace DependDB.Receiver.DataProcessors
 			{
 				dbDependencyPart.Type = _repo.FindOrInsert(new TypeEntity(dependencyPart));
 			}
-			if (dependencyPart.MemberType != MemberTypeEnum.Unknown)// member == null only possible for unknown types or if strings are empty in old format.
+			if (dependencyPart.MemberType != MemberTypeEnum.None)// member == null only possible for unknown types or if strings are empty in old format.
 			{
 				dbDependencyPart.Member = _repo.FindOrInsert(new MemberEntity(dependencyPart));
 			}

@@ -13,7 +13,7 @@ namespace DependDB.Receiver.Exceptions
 		{
 		}
 
-		public AssemblyException(Assembly assembly, string message, Exception innerException) : base(assembly, message, innerException)
+		public AssemblyException(Assembly assembly, string message, Exception innerException = null) : base(assembly, message, innerException)
 		{
 		}
 	}

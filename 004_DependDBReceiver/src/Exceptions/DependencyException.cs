@@ -16,7 +16,7 @@ namespace DependDB.Receiver.Exceptions
 		{
 		}
 
-		public DependencyException(Dependency element, string message, Exception innerException) : base(element, message, innerException)
+		public DependencyException(Dependency element, string message, Exception innerException = null) : base(element, message, innerException)
 		{
 		}
 	}

@@ -14,7 +14,7 @@ namespace DependDB.Receiver.Exceptions
 		/// The element name tells whether the part is the referenced part or a dependent part, and
 		/// it replaces the type name in the formatted XML.
 		/// </summary>
-		public DependencyPartException(DependencyPart element, string elementName, string message, Exception innerException) : base(element, message, innerException)
+		public DependencyPartException(DependencyPart element, string elementName, string message, Exception innerException = null) : base(element, message, innerException)
 		{
 			ElementName = elementName;
 		}
