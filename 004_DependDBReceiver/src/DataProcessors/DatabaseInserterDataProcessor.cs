@@ -60,6 +60,7 @@ namespace DependDB.Receiver.DataProcessors
 			_reporter = reporter;
 			_thrower = GetThrower(reporter);
 			_adminReporter = adminReporter;
+			_dependencyCounter = 0;
 			try
 			{
 				Process(package.Data);

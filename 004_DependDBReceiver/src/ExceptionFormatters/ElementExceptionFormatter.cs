@@ -1,19 +1,20 @@
 using System;
 using System.Text;
-using System.Web;
+using System.Net;
 using DependDB.Util.Reporting;
 using DependDB.Xml.Util;
 
 namespace DependDB.Receiver.ExceptionFormatters
 {
 	/// <summary>
-	/// Renders the message and the element that caused it as HTML, with both encoded.
+	/// Renders the message and the element that caused it as HTML, with both encoded. (WebUtility:
+	/// under Mono, System.Web's HttpUtility replaces the process's configuration system.)
 	/// </summary>
 	public abstract class ElementExceptionFormatter : IExceptionFormatter
 	{
 		public string Format(Exception exception)
 		{
-			return String.Format("{0}<pre>{1}</pre>", HttpUtility.HtmlEncode(exception.Message), FormatElement(GetElementFromException(exception)));
+			return String.Format("{0}<pre>{1}</pre>", WebUtility.HtmlEncode(exception.Message), FormatElement(GetElementFromException(exception)));
 		}
 
 		private string FormatElement(object element)
@@ -23,7 +24,7 @@ namespace DependDB.Receiver.ExceptionFormatters
 			// The XML root takes the CLR type name; replacing it lets subclasses show the
 			// package's own element name.
 			elementXml = elementXml.Replace(element.GetType().Name, GetElementName(element));
-			return HttpUtility.HtmlEncode(elementXml);
+			return WebUtility.HtmlEncode(elementXml);
 		}
 
 		protected abstract object GetElementFromException(Exception e);
