@@ -116,7 +116,7 @@ namespace DependDB.BuildProcessor.XReferencer {
             // Origin is decided by simple assembly name, read from each file's manifest.
             var names = new HashSet<string>(projectAssemblies.Select(f => AssemblyName.GetAssemblyName(f.FullName).Name));
             foreach (var assembly in report.Assemblies) {
-                assembly.origin = names.Contains(assembly.name) ? Xml.Enums.AssemblyOrigin.Project : Xml.Enums.AssemblyOrigin.ReferencedAssembly;
+                assembly.origin = names.Contains(assembly.name) ? Xml.Enums.AssemblyOrigin.OwnProject : Xml.Enums.AssemblyOrigin.OtherProject;
             }
 
             FilterDependentsInOtherProjects(report, names);

@@ -333,3 +333,8 @@ INSERT INTO DependencyType (Name, Category, ForwardDescription, BackwardDescript
   ('EventDefinition', 'Usage', 'defines an event of', 'is an event type of'),
   ('TypeOf', 'Usage', 'takes typeof', 'is taken typeof by'),
   ('UsesIndirect', 'Usage', 'uses indirectly', 'is used indirectly by');
+
+-- The names the XReferencer report generator's xref2depxml.xslt (017) emits, in category 'Mixin'.
+INSERT INTO DependencyType (Name, Category, ForwardDescription, BackwardDescription) VALUES
+  ('MixinUsage', 'Mixin', 'uses the mixin', 'is used as mixin by'),
+  ('MixinExtension', 'Mixin', 'extends as mixin', 'is extended by the mixin');
