@@ -10,9 +10,9 @@ namespace DependDB.Util.Email {
 	/// both To and CC are empty.
 	/// </summary>
 	public class Mail {
-		// UTF-8 is sent base64-encoded in lines of 76, so a body on one long line (an HTML report)
-		// stays within SMTP's limit of 1000 characters a line.
-		private readonly MailMessage _message = new MailMessage { BodyEncoding = Encoding.UTF8 };
+		// UTF-8 (without byte order mark) is sent base64-encoded in lines of 76, so a body on one long
+		// line (an HTML report) stays within SMTP's limit of 1000 characters a line.
+		private readonly MailMessage _message = new MailMessage { BodyEncoding = new UTF8Encoding(false) };
 
 		public string Subject {
 			get { return _message.Subject; }

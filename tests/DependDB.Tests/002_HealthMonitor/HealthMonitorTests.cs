@@ -1,13 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel.Web;
-using System.Text;
-using System.Threading;
 using DependDB.HealthMonitor.Configuration;
+using DependDB.Tests.Receiver;
 using DependDB.Tests.WebService;
 using DependDB.WebService;
 using Xunit;
@@ -17,8 +13,7 @@ namespace DependDB.Tests.HealthMonitor
   /// <summary>
   /// HealthMonitor over the rows of WebServiceData, queried through DependDBService in a WebServiceHost on
   /// 127.0.0.1. The section is read once per AppDomain, so each run gets a domain of its own whose config
-  /// file holds the given healthMonitor section and mails to an SmtpSink (Mono's SmtpClient ignores the
-  /// pickup-directory setting).
+  /// file holds the given healthMonitor section and mails to the tests' SmtpSink.
   /// </summary>
   public class HealthMonitorTests : IClassFixture<WebServiceData>, IDisposable
   {
@@ -67,15 +62,15 @@ namespace DependDB.Tests.HealthMonitor
           "<membersSummaryQueries><membersSummaryQuery name='bad' " + Type + " members='Method' /></membersSummaryQueries>", "");
 
       var mail = _smtp.Mails.Single();
-      Assert.Contains("Subject: DependDB.HealthMonitor (on " + Environment.MachineName + "): ERROR\r\n", mail.Key);
-      Assert.Contains("To: admin@localhost", mail.Key);
-      Assert.Contains("Cc: ops@localhost", mail.Key);
-      Assert.Contains("text/html", mail.Key);
-      Assert.StartsWith("<h3>1 error occurred: </h3><div><ul><li><b>HealthMonitorException:</b> Error while querying "
-          + "'xml/memberssummary?an=WsTest.Lib&fqtn=WsTest.Lib.Base&members=Method': <ul><li><b>WebException:</b> ", mail.Value);
+      Assert.Contains("Subject: DependDB.HealthMonitor (on " + Environment.MachineName + "): ERROR\n", mail);
+      Assert.Contains("To: admin@localhost", mail);
+      Assert.Contains("Cc: ops@localhost", mail);
+      Assert.Contains("text/html", mail);
+      Assert.Contains("<h3>1 error occurred: </h3><div><ul><li><b>HealthMonitorException:</b> Error while querying "
+          + "'xml/memberssummary?an=WsTest.Lib&fqtn=WsTest.Lib.Base&members=Method': <ul><li><b>WebException:</b> ", mail);
       Assert.Contains("(500) Internal Server Error.</li></ul></li></ul></div>"
-          + "<h3>1 warning occurred: </h3><div><ul><li>The query 'xml/count?an=WsTest.Lib&fqtn=WsTest.Lib.Base' took ", mail.Value);
-      Assert.EndsWith("exceeded the warning threshold of 0s</li></ul></div>", mail.Value);
+          + "<h3>1 warning occurred: </h3><div><ul><li>The query 'xml/count?an=WsTest.Lib&fqtn=WsTest.Lib.Base' took ", mail);
+      Assert.Contains("exceeded the warning threshold of 0s</li></ul></div>", mail);
     }
 
     [Fact]
@@ -86,9 +81,9 @@ namespace DependDB.Tests.HealthMonitor
 
       // The report is one line of HTML, longer than SMTP allows for a line: the sink takes it only encoded.
       var mail = _smtp.Mails.Single();
-      Assert.Contains("): ERRORS\r\n", mail.Key);
-      Assert.StartsWith("<h3>6 errors occurred: </h3>", mail.Value);
-      Assert.Contains("<li><b>HealthMonitorException:</b> Error while querying 'xml/typedetail?an=WsTest.Lib&fqtn=WsTest.Lib.Base': ", mail.Value);
+      Assert.Contains("): ERRORS\n", mail);
+      Assert.Contains("<h3>6 errors occurred: </h3>", mail);
+      Assert.Contains("<li><b>HealthMonitorException:</b> Error while querying 'xml/typedetail?an=WsTest.Lib&fqtn=WsTest.Lib.Base': ", mail);
     }
 
     private AppDomain _domain;
@@ -106,7 +101,7 @@ namespace DependDB.Tests.HealthMonitor
           + "<countQueries warningThreshold='" + countThreshold + "'>" + countQueries + "</countQueries>"
           + "<summaryQueries warningThreshold='" + otherThreshold + "'>" + summaryQueries + "</summaryQueries>"
           + "<detailQueries warningThreshold='" + otherThreshold + "'>" + detailQueries + "</detailQueries></healthMonitor></dependDb>"
-          + "<system.net><mailSettings><smtp from='healthmonitor@localhost'><network host='127.0.0.1' port='" + _smtp.Port + "' />"
+          + "<system.net><mailSettings><smtp from='healthmonitor@localhost'><network host='127.0.0.1' port='2526' />"
           + "</smtp></mailSettings></system.net></configuration>");
 
       var setup = AppDomain.CurrentDomain.SetupInformation;
@@ -134,69 +129,8 @@ namespace DependDB.Tests.HealthMonitor
       if (_domain != null)
         AppDomain.Unload(_domain);
       _host.Close();
-      _smtp.Listener.Stop();
+      _smtp.Dispose();
       File.Delete(_config);
-    }
-
-    /// <summary>
-    /// Answers SMTP on a free port of 127.0.0.1 and keeps the header and the (base64-decoded) body of each
-    /// mail; like a strict server it refuses a mail with a line longer than 1000 characters.
-    /// </summary>
-    private class SmtpSink
-    {
-      public readonly TcpListener Listener = new TcpListener(IPAddress.Loopback, 0);
-      public readonly List<KeyValuePair<string, string>> Mails = new List<KeyValuePair<string, string>>();
-
-      public SmtpSink ()
-      {
-        Listener.Start();
-        new Thread(Serve) { IsBackground = true }.Start();
-      }
-
-      public int Port
-      {
-        get { return ((IPEndPoint) Listener.LocalEndpoint).Port; }
-      }
-
-      private void Serve ()
-      {
-        try
-        {
-          while (true)
-          {
-            using (var client = Listener.AcceptTcpClient())
-            {
-              var reader = new StreamReader(client.GetStream());
-              var writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" };
-              writer.WriteLine("220 localhost");
-              for (var line = reader.ReadLine(); line != null && !line.StartsWith("QUIT"); line = reader.ReadLine())
-              {
-                var reply = "250 ok";
-                if (line.StartsWith("DATA"))
-                {
-                  writer.WriteLine("354 end with .");
-                  var data = new StringBuilder();
-                  for (var dataLine = reader.ReadLine(); dataLine != "."; dataLine = reader.ReadLine())
-                  {
-                    data.Append(dataLine).Append("\r\n");
-                    if (dataLine.Length > 1000)
-                      reply = "500 line too long";
-                  }
-                  var parts = data.ToString().Split(new[] { "\r\n\r\n" }, 2, StringSplitOptions.None);
-                  if (reply == "250 ok")
-                    Mails.Add(new KeyValuePair<string, string>(parts[0] + "\r\n", parts[0].Contains("base64")
-                        ? Encoding.UTF8.GetString(Convert.FromBase64String(parts[1])) : parts[1].TrimEnd()));
-                }
-                writer.WriteLine(reply);
-              }
-              writer.WriteLine("221 bye");
-            }
-          }
-        }
-        catch (Exception) // the listener stopped
-        {
-        }
-      }
     }
   }
 }

@@ -4,12 +4,14 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace DependDB.Tests.Receiver
 {
     /// <summary>
     /// A minimal SMTP server on 127.0.0.1:2526 (the mail settings of the test App.config) that keeps
-    /// the text of each mail it is sent. (Mono's SmtpClient ignores the pickup-directory setting.)
+    /// the text of each mail it is sent, its base64 text parts decoded. (Mono's SmtpClient ignores the
+    /// pickup-directory setting.) Like a strict server it refuses a mail with a line over 1000 characters.
     /// </summary>
     public sealed class SmtpSink : IDisposable
     {
@@ -49,9 +51,19 @@ namespace DependDB.Tests.Receiver
                     {
                         writer.WriteLine("354 end with a dot");
                         var mail = new StringBuilder();
+                        bool tooLong = false;
                         while ((line = reader.ReadLine()) != null && line != ".")
+                        {
                             mail.AppendLine(line);
-                        Mails.Enqueue(mail.ToString());
+                            tooLong |= line.Length > 1000;
+                        }
+                        if (tooLong)
+                        {
+                            writer.WriteLine("500 line too long");
+                            continue;
+                        }
+                        Mails.Enqueue(Regex.Replace(mail.ToString(), @"(Content-Type: text/.*\nContent-Transfer-Encoding: base64\n(?:.+\n)*\n)([A-Za-z0-9+/=\n]+)",
+                            m => m.Groups[1].Value + Encoding.UTF8.GetString(Convert.FromBase64String(m.Groups[2].Value)) + "\n", RegexOptions.IgnoreCase));
                     }
                     writer.WriteLine("250 ok");
                 }
