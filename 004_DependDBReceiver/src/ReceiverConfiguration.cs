@@ -88,5 +88,39 @@ namespace DependDB.Receiver
             get { return (string)this["fileMask"]; }
             set { this["fileMask"] = value; }
         }
+
+        /// <summary>
+        /// The POP3 server the PopDataProvider takes package mails from.
+        /// </summary>
+        [ConfigurationProperty("popHost")]
+        public string PopHost
+        {
+            get { return (string)this["popHost"]; }
+            set { this["popHost"] = value; }
+        }
+
+        [ConfigurationProperty("popPort", DefaultValue = 110)]
+        public int PopPort
+        {
+            get { return (int)this["popPort"]; }
+            set { this["popPort"] = value; }
+        }
+
+        /// <summary>
+        /// The login of the mailbox the packages are mailed to.
+        /// </summary>
+        [ConfigurationProperty("popUserName")]
+        public string PopUserName
+        {
+            get { return (string)this["popUserName"]; }
+            set { this["popUserName"] = value; }
+        }
+
+        [ConfigurationProperty("popPassword")]
+        public string PopPassword
+        {
+            get { return (string)this["popPassword"]; }
+            set { this["popPassword"] = value; }
+        }
     }
 }
