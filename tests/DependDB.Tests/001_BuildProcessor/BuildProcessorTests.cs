@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
 using DependDB.BuildProcessor.Analyzer;
@@ -18,6 +14,7 @@ using DependDB.BuildProcessor.Exceptions;
 using DependDB.BuildProcessor.Parameterized;
 using DependDB.BuildProcessor.Senders;
 using DependDB.Tests.Analyzer;
+using DependDB.Tests.Receiver;
 using DependDB.Xml.Package;
 using DependDB.Xml.UniqueSignatureBuilders;
 using DependDB.Xml.Util;
@@ -127,40 +124,10 @@ namespace DependDB.Tests.BuildProcessor
                 d => d.dependencyType == "Cast" && d.sourceLine == castLine);
         }
 
-        /// <summary>
-        /// Answers one SMTP session (Mono's SmtpClient sends over the network only) and returns the mail's data.
-        /// </summary>
-        private static Task<string> ReceiveMail(TcpListener listener)
-        {
-            return Task.Run(() =>
-            {
-                using (var client = listener.AcceptTcpClient())
-                using (var stream = client.GetStream())
-                {
-                    var reader = new StreamReader(stream, Encoding.ASCII);
-                    var writer = new StreamWriter(stream, Encoding.ASCII) { AutoFlush = true, NewLine = "\r\n" };
-                    var data = new StringBuilder();
-                    writer.WriteLine("220 localhost");
-                    for (string line = reader.ReadLine(); line != null && !line.StartsWith("QUIT"); line = reader.ReadLine())
-                    {
-                        if (line.StartsWith("DATA"))
-                        {
-                            writer.WriteLine("354 go ahead");
-                            for (string text = reader.ReadLine(); text != "."; text = reader.ReadLine())
-                                data.AppendLine(text);
-                        }
-                        writer.WriteLine("250 ok");
-                    }
-                    writer.WriteLine("221 bye");
-                    return data.ToString();
-                }
-            });
-        }
-
         [Fact]
-        public async Task MailsThePackageAndNeedsAConfiguration()
+        public void MailsThePackageAndNeedsAConfiguration()
         {
-            // A copy of the layout without config.xml, whose App.config points the SmtpSender at a listener of this test.
+            // A copy of the layout without config.xml, whose App.config points the SmtpSender at the tests' SmtpSink.
             string layout = Path.Combine(_temp, "bin");
             foreach (var file in Directory.GetFiles(Layout, "*", SearchOption.AllDirectories).Where(f => !f.StartsWith(Path.Combine(Layout, "Packages"))))
             {
@@ -169,12 +136,10 @@ namespace DependDB.Tests.BuildProcessor
                 File.Copy(file, target);
             }
             File.Delete(Path.Combine(layout, "config.xml"));
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
             string appConfig = Path.Combine(layout, "DependDB.BuildProcessor.exe.config");
             var network = XDocument.Load(appConfig).Descendants("network").Single();
             network.SetAttributeValue("host", "127.0.0.1");
-            network.SetAttributeValue("port", ((IPEndPoint)listener.LocalEndpoint).Port);
+            network.SetAttributeValue("port", 2526);
             network.Document.Save(appConfig);
 
             var missing = Run(layout, new[] { Path.Combine(_temp, "none.xml") }.Concat(ProjectArguments).ToArray());
@@ -185,12 +150,13 @@ namespace DependDB.Tests.BuildProcessor
                 "<StringParameter name='toAddresses' value='dependdb@localhost' /><StringParameter name='ccAddresses' value='builds@localhost' />" +
                 "<StringParameter name='attachmentName' value='package.xml.gz' /><StringParameter name='mailSubject' value='DependDB package' />" +
                 "<BoolParameter name='compress' value='true' /></Sender></Senders>");
-            Task<string> received = ReceiveMail(listener);
-            var run = Run(layout, new[] { config }.Concat(ProjectArguments).ToArray());
-            listener.Stop();
-            Assert.True(run.Item1 == 0, run.Item2);
-
-            string mail = await received;
+            string mail;
+            using (var sink = new SmtpSink())
+            {
+                var run = Run(layout, new[] { config }.Concat(ProjectArguments).ToArray());
+                Assert.True(run.Item1 == 0, run.Item2);
+                mail = Assert.Single(sink.Mails);
+            }
             Assert.Contains("To: dependdb@localhost", mail);
             Assert.Contains("Cc: builds@localhost", mail);
             Assert.Contains("Subject: DependDB package (", mail);
