@@ -75,10 +75,18 @@ namespace DependDB.Tests.BuildProcessor
 
         private static Tuple<int, string> Run(string layout, params string[] args)
         {
-            var start = new ProcessStartInfo("mono", string.Join(" ", new[] { Path.Combine(layout, "DependDB.BuildProcessor.exe") }.Concat(args).Select(a => "\"" + a + "\"")))
+            return Run(Path.Combine(layout, "DependDB.BuildProcessor.exe"), null, args);
+        }
+
+        /// <summary>Runs the exe under mono, with the temp folder, if one is given, as its TMPDIR; returns its exit code and output.</summary>
+        internal static Tuple<int, string> Run(string exe, string temp, string[] args)
+        {
+            var start = new ProcessStartInfo("mono", string.Join(" ", new[] { exe }.Concat(args).Select(a => "\"" + a + "\"")))
             {
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
             };
+            if (temp != null)
+                start.EnvironmentVariables["TMPDIR"] = temp;
             using (var process = Process.Start(start))
             {
                 var error = process.StandardError.ReadToEndAsync();

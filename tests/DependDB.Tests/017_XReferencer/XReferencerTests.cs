@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -9,6 +8,7 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using DependDB.BuildProcessor.Base;
 using DependDB.BuildProcessor.XReferencer;
+using DependDB.Tests.BuildProcessor;
 using DependDB.Xml;
 using DependDB.Xml.Package;
 using DependDB.Xml.Report;
@@ -56,20 +56,8 @@ namespace DependDB.Tests.XReferencer
                 "<ComplexParameter name='ignoredAssemblies'><IgnoredAssemblies>" + string.Concat(ignored.Select(i => "<IgnoredAssembly name='" + i + "' />")) +
                 "</IgnoredAssemblies></ComplexParameter></ReportGenerator></ReportGenerators><Senders><Sender name='FileSender'>" +
                 "<StringParameter name='outputPath' value='" + _temp + "' /><BoolParameter name='compress' value='false' /></Sender></Senders></BuildProcessorConfiguration>");
-            var start = new ProcessStartInfo("mono", string.Join(" ", new[] { Exe, config, "-n", "Shop", "-b", "main", "-v", "1.0", "-r", Root, "-s", "https://git.example/{0}", "-a", projectAssemblies }
-                .Select(a => "\"" + a + "\"")))
-            {
-                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
-            };
             // The generator's temp files (kept when the tool fails) go to the test's folder.
-            start.EnvironmentVariables["TMPDIR"] = _temp;
-            using (var process = Process.Start(start))
-            {
-                var error = process.StandardError.ReadToEndAsync();
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return Tuple.Create(process.ExitCode, output + error.Result);
-            }
+            return BuildProcessorTests.Run(Exe, _temp, new[] { config, "-n", "Shop", "-b", "main", "-v", "1.0", "-r", Root, "-s", "https://git.example/{0}", "-a", projectAssemblies });
         }
 
         private DependencyPackage Package()
