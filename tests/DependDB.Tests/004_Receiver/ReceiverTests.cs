@@ -76,16 +76,16 @@ namespace DependDB.Tests.Receiver
             return new ReceiverManager(new FileDataProvider(), new DatabaseInserterDataProcessor()).Execute();
         }
 
-        private long Count(string sql)
+        private long Count(string sql, int version = 0, string type = null)
         {
-            return _db.ExecuteScalar<long>(sql, new { u = "%" + _u + "%" });
+            return _db.ExecuteScalar<long>(sql, new { u = "%" + _u + "%", version, type = type + _u });
         }
 
         /// <summary>The number of dependencies whose dependent part is of the named type.</summary>
         private long Dependencies(string dependentType, bool visible = false)
         {
             return Count(@"SELECT count(*) FROM Dependency d JOIN DependencyPart p ON p.Id = d.DependentPartId JOIN Type t ON t.Id = p.TypeId
-                WHERE t.FullyQualifiedTypeName = '" + dependentType + _u + "'" + (visible ? " AND d.QueryRelevancy IS NOT NULL" : ""));
+                WHERE t.FullyQualifiedTypeName = @type" + (visible ? " AND d.QueryRelevancy IS NOT NULL" : ""), type: dependentType);
         }
 
         /// <summary>The ids of the project versions the named assembly is linked to.</summary>
@@ -121,7 +121,7 @@ namespace DependDB.Tests.Receiver
             Assert.False(File.Exists(path));
             Assert.Contains("Own" + _u, File.ReadAllText(Path.Combine(ReceiverConfiguration.Settings.BackupPath, _u + ".xml")));
             int version = VersionId("Shop", "1.2.0.0");
-            Assert.Equal(1, Count("SELECT count(*) FROM ProjectVersion WHERE RelevancyStatus = 1 AND Id = " + version));
+            Assert.Equal(1, Count("SELECT count(*) FROM ProjectVersion WHERE RelevancyStatus = 1 AND Id = @version", version));
             Assert.Equal(new[] { version }, Links("Own"));
             // No project claims Lib: it is linked to the version of the unclaimed assemblies.
             Assert.Equal(new[] { 1 }, Links("Lib"));
