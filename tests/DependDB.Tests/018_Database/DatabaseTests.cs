@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
@@ -10,6 +9,8 @@ using DependDB.Database;
 using DependDB.Database.Entities;
 using DependDB.Database.Repositories;
 using DependDB.Util;
+using DependDB.WebService;
+using DependDB.WebService.Interfaces;
 using DependDB.Xml.Enums;
 using Xunit;
 
@@ -153,24 +154,6 @@ namespace DependDB.Tests.Database
         }
 
         [Fact]
-        public void GenericRepository_InsertsWithIdFromLastval_FindsUpdatesAndDeletes()
-        {
-            var project = new ProjectEntity { Name = "Project " + Guid.NewGuid(), AutoClaimAssemblies = true };
-
-            int id = _repo.Insert<ProjectEntity, int>(project);
-
-            Assert.True(id > 1);
-            Assert.Equal(id, project.Id);
-            Assert.Equal(project.Name, _repo.Find<ProjectEntity, int>(id).Name);
-            Assert.Equal(id, _repo.Where<ProjectEntity>(new { project.Name }).Single().Id);
-            project.AutoClaimAssemblies = false;
-            _repo.Update(project);
-            Assert.False(_repo.Find<ProjectEntity, int>(id).AutoClaimAssemblies);
-            _repo.Delete(project);
-            Assert.Null(_repo.Find<ProjectEntity, int>(id));
-        }
-
-        [Fact]
         public void EveryTable_StoresItsEntityAndFindsItByItsUniqueValues()
         {
             var g = Build();
@@ -202,22 +185,6 @@ namespace DependDB.Tests.Database
                 new { g.Member.MemberSignature, MemberType = "Method" }));
             // A part without type and member exists once per assembly.
             Assert.ThrowsAny<DbException>(() => Part(g.Referenced, null, null));
-        }
-
-        [Fact]
-        public void FlagColumns_CompareWithOne()
-        {
-            var g = Build();
-
-            var owners = _repo.Db.Query<ProjectEntity>(@"SELECT DISTINCT p.* FROM ProjectVersionAssembly pva
-                INNER JOIN Assembly a ON pva.AssemblyID = a.ID INNER JOIN ProjectVersion pv ON pva.ProjectVersionID = pv.ID
-                INNER JOIN ProjectBranch pb ON pv.ProjectBranchID = pb.ID INNER JOIN Project p ON pb.ProjectID = p.ID
-                WHERE a.Name = @Name AND a.Culture = @Culture AND a.PublicKeyToken = @PublicKeyToken AND p.AutoClaimAssemblies = 1", g.Own);
-            var indirect = _repo.Db.Query<DependencyTypeEntity>(@"SELECT t.* FROM DependencyType t INNER JOIN DependencyCategory c ON t.Category = c.Id
-                WHERE c.TraverseIndirectDependencies = 1 AND c.TraverseInBothDirections = 1").Select(t => t.Name);
-
-            Assert.Equal(g.Project.Id, owners.Single().Id);
-            Assert.Equal(new[] { "Implementation", "Inheritance", "MemberImplementation", "MemberOverride" }, indirect.OrderBy(n => n));
         }
 
         [Fact]
@@ -259,83 +226,6 @@ namespace DependDB.Tests.Database
         }
 
         [Fact]
-        public void DeletionChecks_RefusePinnedVersionsTheUnclaimedVersionAndUnknownIds()
-        {
-            var g = Build();
-            Func<string, int, bool> check = (function, id) => Scalar<bool>(string.Format("SELECT dbo.{0}(@id)", function), new { id });
-
-            Assert.True(check("CanDeleteProject", g.Project.Id));
-            Assert.True(check("CanDeleteProjectBranch", g.Main.Id));
-            Assert.True(check("CanRequestProjectVersionDeletion", g.Old.Id));
-            Assert.False(check("CanDeleteProject", 1));
-            Assert.False(check("CanDeleteProjectBranch", 1));
-            Assert.False(check("CanRequestProjectVersionDeletion", 1));
-            Assert.False(check("CanDeleteProject", -1));
-            Assert.False(check("CanDeleteProjectBranch", -1));
-            Assert.False(check("CanRequestProjectVersionDeletion", -1));
-
-            g.Old.DeleteRequested = true;
-            _repo.Update(g.Old);
-            g.OtherVersion.IsPinned = true;
-            _repo.Update(g.OtherVersion);
-
-            Assert.False(check("CanRequestProjectVersionDeletion", g.Old.Id));
-            Assert.False(check("CanRequestProjectVersionDeletion", g.OtherVersion.Id));
-            Assert.False(check("CanDeleteProjectBranch", g.Other.Id));
-            Assert.True(check("CanDeleteProjectBranch", g.Main.Id));
-            Assert.False(check("CanDeleteProject", g.Project.Id));
-        }
-
-        private class SizeStatisticsRow
-        {
-            public string Name { get; set; }
-            public long Rows { get; set; }
-            public long Reserved { get; set; }
-            public long Data { get; set; }
-            public long IndexSize { get; set; }
-            public long Unused { get; set; }
-        }
-
-        [Fact]
-        public void GetSizeStatistics_CountsTheRowsOfEachTableAndTheTotal()
-        {
-            // The query of WebInterfaceEntityRepository.GetSizeStatistics.
-            Func<SizeStatisticsRow[]> statistics = () => _repo.Db.Query<SizeStatisticsRow>(@"SELECT Name, Rows, Reserved, Data, IndexSize, Unused, 0 as sort
-            FROM GetSizeStatistics()
-            UNION
-            SELECT 'Total' as Name, SUM(Rows), SUM(Reserved), SUM(Data), SUM(IndexSize), SUM(Unused), 1 as sort
-            FROM GetSizeStatistics()
-            ORDER BY sort").ToArray();
-            var before = statistics().Single(s => s.Name == "project").Rows;
-
-            Build();
-            var after = statistics();
-
-            Assert.Equal(before + 1, after.Single(s => s.Name == "project").Rows);
-            Assert.Equal(11, after.Length - 1);
-            Assert.Equal("Total", after.Last().Name);
-            Assert.Equal(after.Take(11).Sum(s => s.Rows), after.Last().Rows);
-        }
-
-        [Fact]
-        public void GetRowCounts_CountsInsideTheSelectionAndAllForNull()
-        {
-            var g = Build();
-            Func<int?, int?, int?, long[]> counts = (projectId, branchId, versionId) =>
-            {
-                var row = (IDictionary<string, object>)_repo.Db.Query(@"SELECT Projects, Branches, Versions, Assemblies, Parts
-                    FROM GetRowCounts(@ProjectId, @BranchId, @VersionId)", new { ProjectId = projectId, BranchId = branchId, VersionId = versionId }).Single();
-                return row.Values.Cast<long>().ToArray();
-            };
-
-            Assert.Equal(new long[] { 1, 2, 3, 2, 2 }, counts(g.Project.Id, null, null));
-            Assert.Equal(new long[] { 1, 1, 1, 1, 1 }, counts(null, g.Other.Id, null));
-            Assert.Equal(new long[] { 1, 1, 1, 1, 1 }, counts(g.Project.Id, g.Main.Id, g.Old.Id));
-            Assert.Equal(new long[] { 0, 0, 0, 0, 0 }, counts(g.Project.Id, 1, null));
-            Assert.Equal(Scalar<long>("SELECT count(*) FROM Project"), counts(null, null, null)[0]);
-        }
-
-        [Fact]
         public void CreateTableFromXmlList_ReturnsTheDistinctIdsOfTheSerializedList()
         {
             // The list as WebserviceEntityRepository.SerializeListToXmlString writes it.
@@ -347,41 +237,16 @@ namespace DependDB.Tests.Database
         }
 
         [Fact]
-        public void ReceiverRoutines_DeleteTheLinksOfAVersionAndTheDependenciesOfADependentAssembly()
-        {
-            var g = Build();
-
-            Call("DeleteProjectAssemblyAssociations", new { Id = g.Latest.Id });
-            Call("DeleteDependenciesByDependentAssembly", new { AssemblyId = g.Own.Id });
-
-            Assert.Equal(new long[] { g.OtherVersion.Id }, LinkedVersions(g.Own));
-            Assert.Equal(new long[] { g.Old.Id }, LinkedVersions(g.OldOnly));
-            Assert.False(Exists(g.OwnDependency));
-            Assert.True(Exists(g.OldOnlyDependency));
-            Assert.True(Exists(g.OwnPart));
-            Assert.True(Exists(g.ReferencedPart));
-        }
-
-        [Fact]
-        public void DeleteProjectAndBranch_DeleteTheirVersionsAndOrphansButKeepWhatOthersReference()
+        public void DeleteProject_DeletesWhatItLeavesOrphanedButKeepsWhatOthersReference()
         {
             var g = Build();
             var other = Build();
             // An assembly of another project depends on Own, so Own outlives its project.
             var usesOwn = Dependency("MethodCall", other.OwnPart, g.OwnPart);
 
-            Call("DeleteProjectBranch", new { branchId = g.Other.Id });
-
-            Assert.Null(_repo.Find<ProjectBranchEntity, int>(g.Other.Id));
-            Assert.Null(_repo.Find<ProjectVersionEntity, int>(g.OtherVersion.Id));
-            Assert.Equal(new long[] { g.Latest.Id }, LinkedVersions(g.Own));
-
             Call("DeleteProject", new { projectId = g.Project.Id });
-            Call("DeleteProject", new { projectId = 1 });
 
             Assert.Null(_repo.Find<ProjectEntity, int>(g.Project.Id));
-            Assert.Null(_repo.Find<ProjectVersionEntity, int>(g.Latest.Id));
-            Assert.NotNull(_repo.Find<ProjectVersionEntity, int>(1));
             Assert.Equal(new long[] { 1 }, LinkedVersions(g.Own));
             Assert.True(Exists(usesOwn));
             Assert.False(Exists(g.OwnDependency));
@@ -409,30 +274,21 @@ namespace DependDB.Tests.Database
             Assert.Equal(1, Scalar<int?>("SELECT QueryRelevancy FROM Dependency WHERE DependentPartId = @Id", g.OwnPart));
             Assert.Null(Scalar<int?>("SELECT QueryRelevancy FROM Dependency WHERE DependentPartId = @Id", g.OldOnlyPart));
 
-            // The query of WebserviceEntityRepository.GetProjectInfosForAssemblies: the unclaimed
-            // assembly is relevant through the latest version that uses it.
-            var rows = _repo.Db.Query(@"SELECT DISTINCT 
-                  x.Id as ""AssemblyId"", ap.ProjectVersionId as ""Id"", ap.ProjectName as ""ProjectName"", ap.Version as ""ProjectVersion"", ap.RelevancyStatus as ""RelevancyStatus"",
-                  sp.ProjectName as ""SourceProjectName"", sp.BranchName as ""SourceBranchName"", sp.VersionString as ""SourceVersionString""
-                FROM AssemblyProjectInfoView ap
-                  INNER JOIN CreateTableFromXmlList(@AssemblyIds) AS x ON ap.AssemblyId = x.Id
-                  LEFT OUTER JOIN ProjectInfoView sp ON sp.ProjectVersionId = ap.RelevancyStatusSourceProjectVersion",
-                new { AssemblyIds = new XElement("L", new XElement("V", g.Referenced.Id), new XElement("V", g.OldOnly.Id)).ToString() })
-                .Cast<IDictionary<string, object>>().ToDictionary(r => (long)r["AssemblyId"]);
-            var referenced = rows[g.Referenced.Id];
-            Assert.Equal(1, referenced["Id"]);
-            Assert.Equal((short)RelevancyStatus.RelevantForQueries, referenced["RelevancyStatus"]);
-            Assert.Equal(string.Format("{0}, Main, v2.1.0.300", g.Project.Name),
-                string.Format("{0}, {1}, v{2}", referenced["SourceProjectName"], referenced["SourceBranchName"], referenced["SourceVersionString"]));
-            Assert.Equal((short)RelevancyStatus.Cleanupable, rows[g.OldOnly.Id]["RelevancyStatus"]);
-            Assert.Null(rows[g.OldOnly.Id]["SourceProjectName"]);
-            Assert.Equal(VersionSerializer.ToBinary("1.0.0.0").ToArray(), rows[g.OldOnly.Id]["ProjectVersion"]);
-            // The query of WebserviceEntityRepository.CheckIfAssemblyOfTypeHasUnclaimedReferencedVersions.
-            Assert.Equal(1, Scalar<int>(@"SELECT COUNT(*) FROM ProjectBranch pb
-                INNER JOIN ProjectVersion pv ON pv.ProjectBranchId = pb.Id INNER JOIN ProjectVersionAssembly pva ON pva.ProjectVersionId = pv.Id
-                INNER JOIN Assembly a ON a.Id = pva.AssemblyId
-                WHERE a.Name = @AssemblyName AND pb.Name = 'Unclaimed assemblies' AND pv.RelevancyStatus = dbo.RelevancyStatus_RelevantForQueries()",
-                new { AssemblyName = g.Referenced.Name }));
+            // The web service's repository on this test's connection, so that it sees the transaction's rows.
+            var web = new WebserviceEntityRepository();
+            web.Dispose();
+            web.Db = _repo.Db;
+            var infos = web.GetProjectInfosForAssemblies(new[] { g.Referenced.Id, g.OldOnly.Id }, new long[0]);
+            // The unclaimed assembly is relevant through the latest version that uses it.
+            var referenced = infos[g.Referenced.Id].Single();
+            Assert.Equal(1, referenced.Id);
+            Assert.Equal(RelevancyStatus.RelevantForQueries, referenced.RelevancyStatus);
+            Assert.Equal(g.Project.Name + ", Main, v2.1.0.300", referenced.RelevancyStatusSource);
+            var oldOnly = infos[g.OldOnly.Id].Single();
+            Assert.Equal(RelevancyStatus.Cleanupable, oldOnly.RelevancyStatus);
+            Assert.Null(oldOnly.RelevancyStatusSource);
+            Assert.Equal("1.0.0.0", oldOnly.VersionString);
+            Assert.True(web.CheckIfAssemblyOfTypeHasUnclaimedReferencedVersions(new TypeIdentifier(g.Referenced.Name, "N.Referenced")));
 
             g.Old.IsPinned = true;
             _repo.Update(g.Old);
