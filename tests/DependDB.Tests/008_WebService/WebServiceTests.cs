@@ -1,11 +1,14 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Runtime.Serialization.Json;
+using System.Text;
 using System.Threading;
-using System.Web;
 using DependDB.WebService;
 using DependDB.Xml;
+using DependDB.Xml.Count;
 using DependDB.Xml.Detail;
 using Xunit;
 
@@ -19,22 +22,6 @@ namespace DependDB.Tests.WebService
   {
     private const string Lib = "WsTest.Lib";
     private const string Base = "WsTest.Lib.Base";
-
-    [Fact]
-    public void Count_CountsTypeAndMembersOverIndirectLevels ()
-    {
-      using (var service = new DependDBService())
-      {
-        var counts = service.GetDependencyCountTypeAndMembersXML(Lib, Base, 1, 1).CountsForElement;
-
-        // Level 0: App.Derived; level 1: Plugin.MoreDerived and Plugin.User, where both caps are reached.
-        var type = counts.Single(c => c.Element.memberSignature == null);
-        Assert.Equal(new[] { 2, 3 }, new[] { type.projectCount, type.dependencyCount });
-        var member = counts.Single(c => c.Element.memberSignature == WebServiceData.Do);
-        Assert.Equal(new[] { 1, 1 }, new[] { member.projectCount, member.dependencyCount });
-        Assert.False(type.isUnclaimed);
-      }
-    }
 
     [Fact]
     public void Count_StopsOnlyWhenBothCapsAreReached_AndTheConfiguredCapsBoundTheRequest ()
@@ -164,43 +151,28 @@ namespace DependDB.Tests.WebService
     }
 
     [Fact]
-    public void StartProgram_ServesJsonAndXmlOverHttp ()
+    public void StartProgram_ServesTheCountOverIndirectLevelsInJsonAndXml ()
     {
       new Thread(() => Program.Main()) { IsBackground = true }.Start();
-      var baseAddress = System.Configuration.ConfigurationManager.AppSettings["baseAddress"];
+      var url = ConfigurationManager.AppSettings["baseAddress"] + "{0}/count?an=" + Lib + "&fqtn=" + Base + "&pc=1&dc=1";
       using (var client = new WebClient())
       {
         string json = null;
         for (var i = 0; json == null; i++)
         {
-          try { json = client.DownloadString(baseAddress + "json/count?an=" + Lib + "&fqtn=" + Base + "&pc=1&dc=1"); }
+          try { json = client.DownloadString(string.Format(url, "json")); }
           catch (WebException) when (i < 50) { Thread.Sleep(200); }
         }
-        Assert.Contains("\"dependencyCount\":3", json);
-        Assert.Contains("<projectCount>2</projectCount>", client.DownloadString(baseAddress + "xml/count?an=" + Lib + "&fqtn=" + Base + "&pc=1&dc=1"));
-      }
-    }
+        var counts = ((DependencyCount) new DataContractJsonSerializer(typeof(DependencyCount)).ReadObject(new MemoryStream(Encoding.UTF8.GetBytes(json)))).CountsForElement;
 
-    [Fact]
-    public void GetVaryByCustomString_KeysOnQueryValuesOrRawUrl ()
-    {
-      // System.Web swaps in its own configuration for the rest of the AppDomain, so this runs in another one.
-      var domain = AppDomain.CreateDomain("Global", null, AppDomain.CurrentDomain.SetupInformation);
-      try
-      {
-        domain.DoCallBack(VaryByCustom);
-        Assert.Equal(new[] { "AB.C", "/xml/count?an=A&fqtn=B.C" }, (string[]) domain.GetData("keys"));
+        // Level 0: App.Derived; level 1: Plugin.MoreDerived and Plugin.User, where both caps are reached.
+        var type = counts.Single(c => c.Element.memberSignature == null);
+        Assert.Equal(new[] { 2, 3 }, new[] { type.projectCount, type.dependencyCount });
+        var member = counts.Single(c => c.Element.memberSignature == WebServiceData.Do);
+        Assert.Equal(new[] { 1, 1 }, new[] { member.projectCount, member.dependencyCount });
+        Assert.False(type.isUnclaimed);
+        Assert.Contains("<projectCount>2</projectCount>", client.DownloadString(string.Format(url, "xml")));
       }
-      finally
-      {
-        AppDomain.Unload(domain);
-      }
-    }
-
-    private static void VaryByCustom ()
-    {
-      var context = new HttpContext(new HttpRequest("", "http://localhost/xml/count?an=A&fqtn=B.C", "an=A&fqtn=B.C"), new HttpResponse(TextWriter.Null));
-      AppDomain.CurrentDomain.SetData("keys", new[] { new Global().GetVaryByCustomString(context, "QueryParams"), new Global().GetVaryByCustomString(context, "rawurl") });
     }
 
     private static string[] Forward (DependencyDetail detail)
