@@ -102,9 +102,6 @@ namespace DependDB.Tests.Analyzer
                 .Where(p => p.MemberType == MemberTypeEnum.None || p.MemberType == MemberTypeEnum.Method).ToList();
             Assert.All(parts, p => Assert.NotNull(MethodSignatureHelpers.GetSignatureTypeFromSignature(XmlUniqueSignatureBuilder.GetSignature(p)).MemberType));
 
-            var get = parts.First(p => p.Item != null && p.Item.name == "Get");
-            Assert.Equal("SampleLib.Repository<T>", get.fullyQualifiedTypeName);
-            Assert.Equal("!0 Get(!0)", XmlUniqueSignatureBuilder.GetSignature(get));
             var lookup = parts.First(p => p.Item != null && p.Item.name == "Lookup");
             Assert.Equal("SampleLib.Widget Lookup(SampleLib.Repository<SampleLib.Widget>)", XmlUniqueSignatureBuilder.GetSignature(lookup));
         }

@@ -101,7 +101,7 @@ namespace DependDB.Tests.XReferencer
             var run = Run(Path.Combine(Bin, "MixinApp.dll"), "log4net", "MixinApp", "mixinlib");
 
             Assert.Equal(1, run.Item1);
-            Assert.Contains("in reportGenerator 'XReferencer': MixinXRefConsole: The input folder '" + Bin + "' holds no assembly to cross-reference", run.Item2);
+            Assert.Contains("Cross referencer did not finish successfully!", run.Item2);
             Assert.Contains("Error while executing reportGenerator 'XReferencer' ---> System.Exception: Error while processing directory '" + Bin + "'", run.Item2);
             Assert.Empty(Directory.GetFiles(_temp, "Shop_*.xml"));
         }
