@@ -9,11 +9,11 @@ namespace DependDB.Web
     public static class Database
     {
         [ThreadStatic]
-        private static IWebInterfaceEntityRepository _repository;
+        private static IWebInterfaceEntityRepository s_repository;
 
         public static IWebInterfaceEntityRepository Repository
         {
-            get { return _repository ?? (_repository = new WebInterfaceEntityRepository()); }
+            get { return s_repository ?? (s_repository = new WebInterfaceEntityRepository()); }
         }
     }
 }

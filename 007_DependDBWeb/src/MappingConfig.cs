@@ -12,7 +12,7 @@ namespace DependDB.Web
     /// </summary>
     public static class MappingConfig
     {
-        private static readonly Dictionary<Type, Type> EntityTypes = new Dictionary<Type, Type>
+        private static readonly Dictionary<Type, Type> s_entityTypes = new Dictionary<Type, Type>
         {
             { typeof(AssemblyViewModel), typeof(AssemblyEntity) },
             { typeof(DependencyCategoryViewModel), typeof(DependencyCategoryEntity) },
@@ -26,7 +26,7 @@ namespace DependDB.Web
         {
             Mapper.Initialize(cfg =>
             {
-                foreach (var pair in EntityTypes)
+                foreach (var pair in s_entityTypes)
                 {
                     cfg.CreateMap(pair.Key, pair.Value);
                     cfg.CreateMap(pair.Value, pair.Key);
@@ -43,7 +43,7 @@ namespace DependDB.Web
 
         public static Type GetEntityTypeFor(Type viewModelType)
         {
-            return EntityTypes[viewModelType];
+            return s_entityTypes[viewModelType];
         }
     }
 }

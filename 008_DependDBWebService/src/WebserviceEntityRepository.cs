@@ -240,14 +240,14 @@ namespace DependDB.WebService
 
                               INNER JOIN DependencyType t ON d.DependencyTypeId = t.Id
                               INNER JOIN DependencyCategory c ON t.Category = c.Id
-                            WHERE d.QueryRelevancy IS NOT NULL", c_selects, direction.DependencyColumnName), c_types, Map,
+                            WHERE d.QueryRelevancy IS NOT NULL", c_selects, direction.DependencyColumnName), s_types, Map,
                         new {PartIds = xml}, splitOn: "Id");
         }
 
         /// <summary>
         /// The 11 row types for Dapper's multi-map, in the order of c_selects and of Map's parameters.
         /// </summary>
-        private static readonly Type[] c_types = { typeof(DependencyEntity), typeof(DependencyPartEntity), typeof(AssemblyEntity), typeof(TypeEntity), typeof(MemberEntity),
+        private static readonly Type[] s_types = { typeof(DependencyEntity), typeof(DependencyPartEntity), typeof(AssemblyEntity), typeof(TypeEntity), typeof(MemberEntity),
             typeof(DependencyPartEntity), typeof(AssemblyEntity), typeof(TypeEntity), typeof(MemberEntity), typeof(DependencyTypeEntity), typeof(DependencyCategoryEntity) };
 
         private static DependencyEntity Map(object[] o)
@@ -310,7 +310,7 @@ namespace DependDB.WebService
 
                             INNER JOIN DependencyType t ON d.DependencyTypeId = t.Id
                             INNER JOIN DependencyCategory c ON t.Category = c.Id
-                          WHERE {1}", c_selects, query.WhereExpression), c_types, Map, query.Parameters, splitOn: "Id");
+                          WHERE {1}", c_selects, query.WhereExpression), s_types, Map, query.Parameters, splitOn: "Id");
         }
 
         private Query BuildQuery(TypeIdentifier typeIdentifier, bool includeMembersInSearch, DependencyDirection direction)
