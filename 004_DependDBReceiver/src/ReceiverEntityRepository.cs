@@ -134,7 +134,7 @@ namespace DependDB.Receiver
 
             foreach (AssemblyEntity assembly in assemblies)
             {
-                // Defined assemblies are the ones being analyzed. Every other origin is treated as
+                // OwnProject assemblies are the ones being analyzed. Every other origin is treated as
                 // referenced, which affects dependency lookups in DatabaseLookupNecessary.
                 if (assembly.Origin == AssemblyOrigin.OwnProject)
                 {

@@ -18,7 +18,7 @@ namespace DependDB.Database.Entities
 		{
 			MemberType = xmlPart.MemberType;
 
-			// Members of type NA have no signature, leaving MemberSignature and its hash null.
+			// Members of type None have no signature, leaving MemberSignature and its hash null.
 			if (xmlPart.MemberType != MemberTypeEnum.None)
 				MemberSignature = XmlUniqueSignatureBuilder.GetSignature(xmlPart);
 

@@ -45,7 +45,7 @@ namespace DependDB.Database.Entities
 
 		public bool IsLatestInBranch
 		{
-			// Latest only when relevant in the window and no other source set the status.
+			// Latest only when relevant for queries and no other source set the status.
 			get { return RelevancyStatus == RelevancyStatus.RelevantForQueries && RelevancyStatusSource == null; }
 		}
 
