@@ -1,14 +1,11 @@
-// Stand-in for OpenPop.NET's POP3 exceptions (no registry serves it), written from DependDB's callers:
-// thrown by Pop3Client.Authenticate when the server refuses the user name or password.
+// Stand-in for OpenPop.NET's POP3 exceptions (no registry serves it): holds the namespace
+// OpenPop.Pop3.Exceptions that 004's PopDataProvider imports. Nothing throws it; a refused login
+// fails with MailKit's AuthenticationException.
 using System;
 
 namespace OpenPop.Pop3.Exceptions
 {
     public class InvalidLoginException : Exception
     {
-        public InvalidLoginException(Exception innerException)
-            : base("The POP3 server refused the login: " + innerException.Message, innerException)
-        {
-        }
     }
 }

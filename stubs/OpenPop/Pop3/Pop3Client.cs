@@ -4,7 +4,6 @@ using System;
 using MailKit.Security;
 using OpenPop.Mime;
 using OpenPop.Mime.Header;
-using OpenPop.Pop3.Exceptions;
 
 namespace OpenPop.Pop3
 {
@@ -26,14 +25,7 @@ namespace OpenPop.Pop3
 
         public void Authenticate(string username, string password)
         {
-            try
-            {
-                _client.Authenticate(username, password);
-            }
-            catch (AuthenticationException ex)
-            {
-                throw new InvalidLoginException(ex);
-            }
+            _client.Authenticate(username, password);
         }
 
         public int GetMessageCount()
