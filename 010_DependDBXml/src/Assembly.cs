@@ -70,10 +70,10 @@ namespace DependDB.Xml
 
         public override int GetHashCode()
         {
-            return name.GetHashCode() ^
-                   culture.GetHashCode() ^
-                   publicKeyToken.GetHashCode() ^
-                   version.GetHashCode();
+            return (name != null ? name.GetHashCode() : 0) ^
+                   (culture != null ? culture.GetHashCode() : 0) ^
+                   (publicKeyToken != null ? publicKeyToken.GetHashCode() : 0) ^
+                   (version != null ? version.GetHashCode() : 0);
         }
     }
 

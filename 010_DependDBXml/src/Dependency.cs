@@ -47,7 +47,8 @@ namespace DependDB.Xml
         }
 
         public bool Equals(Dependency other) {
-            return Dependents.SequenceEqual(other.Dependents) &&
+            return other != null &&
+                ((Dependents == null && other.Dependents == null) || (Dependents != null && other.Dependents != null && Dependents.SequenceEqual(other.Dependents))) &&
                 Referenced.Equals(other.Referenced);
         }
 
@@ -56,9 +57,9 @@ namespace DependDB.Xml
         }
 
         public override int GetHashCode() {
-            return Dependents
+            return (Dependents != null ? Dependents
                 .Select(d => d.GetHashCode())
-                .Aggregate((a,b)=> a ^ b)
+                .Aggregate(0, (a,b)=> a ^ b) : 0)
                 ^ Referenced.GetHashCode();
         }
     }

@@ -342,6 +342,18 @@ namespace DependDB.Xml
                 this.nameField = value;
             }
         }
+
+        public override bool Equals(Object obj)
+        {
+            if (!(obj is GenericParameter)) return false;
+            var g = (GenericParameter) obj;
+            return index == g.index && name == g.name;
+        }
+
+        public override int GetHashCode()
+        {
+            return index.GetHashCode() ^ (name != null ? name.GetHashCode() : 0);
+        }
     }
 
     /// <remarks/>
@@ -490,7 +502,7 @@ namespace DependDB.Xml
         public override int GetHashCode()
         {
             return base.GetHashCode() ^
-                (Parameters != null ? Parameters.GetHashCode() : 0);
+                (Parameters != null ? Parameters.Aggregate(0, (h, x) => h ^ x.GetHashCode()) : 0);
         }
     }
 
@@ -531,6 +543,18 @@ namespace DependDB.Xml
             {
                 this.typeField = value;
             }
+        }
+
+        public override bool Equals(Object obj)
+        {
+            if (!(obj is Parameter)) return false;
+            var p = (Parameter) obj;
+            return name == p.name && type == p.type;
+        }
+
+        public override int GetHashCode()
+        {
+            return (name != null ? name.GetHashCode() : 0) ^ (type != null ? type.GetHashCode() : 0);
         }
     }
 
@@ -583,8 +607,8 @@ namespace DependDB.Xml
         public override int GetHashCode()
         {
             return base.GetHashCode() ^
-                (GenericParameters != null ? GenericParameters.GetHashCode() : 0) ^
-                (Parameters != null ? Parameters.GetHashCode() : 0);
+                (GenericParameters != null ? GenericParameters.Aggregate(0, (h, x) => h ^ x.GetHashCode()) : 0) ^
+                (Parameters != null ? Parameters.Aggregate(0, (h, x) => h ^ x.GetHashCode()) : 0);
         }
 
         public int ParameterCount

@@ -119,7 +119,7 @@ namespace DependDB.Xml
 
         public override int GetHashCode()
         {
-            return name.GetHashCode() ^ branch.GetHashCode() ^ version.GetHashCode();
+            return (name != null ? name.GetHashCode() : 0) ^ (branch != null ? branch.GetHashCode() : 0) ^ (version != null ? version.GetHashCode() : 0);
         }
     }
 }

@@ -1,5 +1,6 @@
 namespace DependDB.Xml.Builders
 {
+    using System;
     using System.Collections.Generic;
     using System.Linq;
     using DependDB.Util;
@@ -71,10 +72,9 @@ namespace DependDB.Xml.Builders
 
         public DependencyPackageBuilder AddPackage(DependencyPackage package)
         {
-            // Address lists are comma-separated strings; an empty string splits into one empty
-            // entry, which Distinct keeps.
-            AddToAddresses(package.notificationToAddresses.Split(','));
-            AddCcAddresses(package.notificationCcAddresses.Split(','));
+            // Address lists are comma-separated strings; empty entries are dropped.
+            AddToAddresses(package.notificationToAddresses.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+            AddCcAddresses(package.notificationCcAddresses.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
             // Assemblies and dependencies from each package are merged through the shared report
             // builder.
             _reportBuilder.AddDependencyInfo(package.Assemblies, package.Dependencies);

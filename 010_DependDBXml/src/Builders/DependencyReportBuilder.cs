@@ -53,16 +53,17 @@ namespace DependDB.Xml.Builders
             foreach (Assembly assembly in assemblies)
             {
                 int id;
-                // An already known assembly keeps its earlier id. Adding the same id to
-                // assemblyDepCount twice throws, as does a repeated assembly id within one call.
+                // An already known assembly keeps its earlier id, and an assembly listed twice gets
+                // one id; a repeated assembly id within one call throws.
                 if (_assemblies.ContainsKey(assembly))
                 {
                     id = _assemblies[assembly].id;
-                    assemblyDepCount.Add(id, 0);
+                    assemblyDepCount[id] = 0;
                 }
                 else if (additionalAssemblies.ContainsKey(assembly))
                 {
-                    id = additionalAssemblies[assembly].id;
+                    // The first copy still holds its old id here, so its new id is looked up.
+                    id = idMapping[additionalAssemblies[assembly].id];
                 }
                 else
                 {

@@ -98,6 +98,9 @@ namespace DependDB.Xml.Detail
         {
             var directComparer = new DependencyPartComparer(true);
             var recursiveComparer = new DependencyPartComparer(false);
+            // A detail read from XML with no entries has null arrays; they group as empty ones.
+            Dependencies = Dependencies ?? new Dependency[0];
+            ReverseDependencies = ReverseDependencies ?? new ReverseDependency[0];
 
             s_log.DebugFormat("Group {0} dependencies by single dependency part...", Dependencies.Count());
 

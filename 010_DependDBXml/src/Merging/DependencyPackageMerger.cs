@@ -14,8 +14,8 @@ namespace DependDB.Xml.Merging
         {
             //Collect all files to merge
             FileInfo[] filesToMerge = sourceDirectory.EnumerateFiles("*.xml").ToArray();
-            //We need a file to store the result
-            var outputFile = Path.Combine(destinationDirectory.FullName, filesToMerge.Last().Name);
+            //We need a file to store the result; an empty folder is rejected by the check below
+            var outputFile = Path.Combine(destinationDirectory.FullName, filesToMerge.Select(f => f.Name).LastOrDefault() ?? "");
 
             #region Collect All Packages
             List<DependencyPackage> packagesToMerge = new List<DependencyPackage>();
@@ -51,7 +51,8 @@ namespace DependDB.Xml.Merging
 
             // FileMode.Create overwrites an existing output file that has the same name as the
             // last source file.
-            builtPackage.SerializeToStream(File.Open(outputFile, FileMode.Create), new SerializationOptions { Indent = true }).Close();
+            using (var stream = File.Open(outputFile, FileMode.Create))
+                builtPackage.SerializeToStream(stream, new SerializationOptions { Indent = true });
         }
     }
 }

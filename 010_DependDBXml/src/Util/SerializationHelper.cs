@@ -177,9 +177,9 @@ namespace DependDB.Xml.Util
         /// <param name="filePath">xml file path</param>
         public static T DeserializeFrom<T>(this string filePath)
         {
-            // The file must already exist; DeserializeFrom(Stream) then detects gzip from its
-            // first two bytes.
-            using (var stream = File.Open(filePath, FileMode.Open))
+            // The file must already exist; it is opened for reading only, and DeserializeFrom(Stream)
+            // then detects gzip from its first two bytes.
+            using (var stream = File.OpenRead(filePath))
             {
                 return DeserializeFrom<T>(stream);
             }
@@ -236,8 +236,11 @@ namespace DependDB.Xml.Util
 
         public static T DeserializeWithValidation<T>(Stream stream, SchemaType schemaType, Action<ValidationEventArgs> onWarning)
         {
-            // A gzip-compressed input is unwrapped first, so schema validation sees the plain XML.
-            return DeserializeWithValidation<T, Stream>(stream.GetUncompressedStream(), XmlReader.Create, schemaType, onWarning);
+            // A gzip-compressed input is unwrapped first, so schema validation sees the plain XML;
+            // the decompression stream is disposed afterwards, which also closes the input stream.
+            Stream uncompressedStream = stream.GetUncompressedStream();
+            using (uncompressedStream != stream ? uncompressedStream : null)
+                return DeserializeWithValidation<T, Stream>(uncompressedStream, XmlReader.Create, schemaType, onWarning);
         }
 
         private static T DeserializeWithValidation<T, T1>(T1 input, Func<T1, XmlReaderSettings, XmlReader> creator, SchemaType schemaType,

@@ -55,6 +55,29 @@ namespace DependDB.Tests.Xml
             Assert.Equal(new[] { "dev@shop.example", "web@shop.example" }, merged.notificationToAddresses.Split(',').OrderBy(a => a));
         }
 
+        [Theory]
+        [InlineData(" branch=\"main\"", "")]
+        [InlineData(" culture=\"neutral\" publicKeyToken=\"null\"", "")]
+        [InlineData("</Dependencies>", "<Dependency><Referenced assemblyRef=\"2\" assemblyName=\"log4net\" fullyQualifiedTypeName=\"log4net.LogManager\" typeType=\"Class\" metadataToken=\"3\" /><Dependents /></Dependency></Dependencies>")]
+        public void MergerProgramTakesPackagesThatLeaveOutOptionalParts(string part, string replacement)
+        {
+            // A project without branch, a neutral unsigned assembly, a dependency with no dependents.
+            File.WriteAllText(Path.Combine(In.FullName, "Shop_1.xml"), Packages.Xml("Shop.Core", 1, 2).Replace(part, replacement));
+
+            Assert.Equal(0, RunMerger("-i=" + In.FullName, "-o=" + Out.FullName));
+            Assert.Single(Out.GetFiles());
+        }
+
+        [Fact]
+        public void MergerProgramReadsAPackageThatAnotherReaderHoldsOpen()
+        {
+            var file = Path.Combine(In.FullName, "Shop_1.xml");
+            File.WriteAllText(file, Packages.Xml("Shop.Core", 1, 2));
+
+            using (File.Open(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.Equal(0, RunMerger("-i=" + In.FullName, "-o=" + Out.FullName));
+        }
+
         [Fact]
         public void MergerProgramRefusesAMissingInputFolder()
         {
@@ -95,6 +118,38 @@ namespace DependDB.Tests.Xml
             Assert.Equal(1, rewritten.Dependents.Single().assemblyRef);
             // After renumbering the second package's dependency equals the first one's: it is kept once.
             Assert.Single(package.Dependencies);
+        }
+
+        [Fact]
+        public void BuilderGivesAnAssemblyListedTwiceInOnePackageOneId()
+        {
+            var second = Packages.Read(Packages.Xml("Shop.Web", 5, 6));
+            second.Assemblies = second.Assemblies.Concat(Packages.Read(Packages.Xml("Shop.Web", 7, 8)).Assemblies).ToArray();
+            var dependency = second.Dependencies.Single();
+            dependency.Referenced.assemblyRef = 8;
+            dependency.Dependents[0].assemblyRef = 7;
+
+            var package = new DependencyPackageBuilder(second.Project)
+                .AddPackage(Packages.Read(Packages.Xml("Shop.Core", 1, 2)))
+                .AddPackage(second)
+                .ToXml();
+
+            // log4net was known from the first package, Shop.Web is new: each listed twice keeps one id.
+            Assert.Equal(new[] { "1 Shop.Core", "2 log4net", "3 Shop.Web" }, package.Assemblies.Select(a => a.id + " " + a.name).OrderBy(s => s));
+            Assert.Equal(2, dependency.Referenced.assemblyRef);
+            Assert.Equal(3, dependency.Dependents[0].assemblyRef);
+        }
+
+        [Fact]
+        public void DependenciesWithoutDependentsCompareAsUnequalToOthers()
+        {
+            var read = Packages.Read(Packages.Xml("Shop.Core", 1, 2)).Dependencies[0];
+            var bare = new Dependency { Referenced = read.Referenced };
+
+            Assert.True(bare.Equals(new Dependency { Referenced = read.Referenced }));
+            Assert.False(bare.Equals(read));
+            Assert.False(read.Equals(bare));
+            Assert.False(bare.Equals((Dependency) null));
         }
 
         [Fact]

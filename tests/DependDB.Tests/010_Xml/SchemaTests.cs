@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using TargetInvocationException = System.Reflection.TargetInvocationException;
+using DependDB.Util;
 using DependDB.Xml;
 using DependDB.Xml.BuildProcessorConfig;
 using DependDB.Xml.Detail;
@@ -94,6 +95,34 @@ namespace DependDB.Tests.Xml
             var read = Validate(instance.GetType(), new StringReader(xml), schema);
 
             Assert.Equal(xml, SerializationHelper.SerializeToString(read));
+        }
+
+        [Theory]
+        [InlineData(MemberTypeEnum.Method)]
+        [InlineData(MemberTypeEnum.Property)]
+        public void MembersReadSeparatelyAreEqualAndHashAlike(MemberTypeEnum memberType)
+        {
+            var parameters = new[] { new Parameter { name = "item", type = "T" } };
+            var member = memberType == MemberTypeEnum.Method
+                ? new Method { name = "Add", type = "System.Void", Parameters = parameters, GenericParameters = new[] { new GenericParameter { index = 0, name = "T" } } }
+                : (Member) new Property { name = "Item", type = "T", Parameters = parameters };
+            var xml = SerializationHelper.Serialize(member);
+
+            var first = SerializationHelper.DeserializeMember(xml, memberType);
+            var second = SerializationHelper.DeserializeMember(xml, memberType);
+
+            Assert.Equal(first, second);
+            Assert.Equal(first.GetHashCode(), second.GetHashCode());
+        }
+
+        [Fact]
+        public void DetailWithoutEntriesGroupsToEmptyLists()
+        {
+            var detail = SerializationHelper.Deserialize<DependencyDetail>(SerializationHelper.SerializeToString(new DependencyDetail { RootPart = Part() }));
+
+            detail.GroupDependenciesBySinglePart();
+
+            Assert.False(detail.HasDependencies);
         }
 
         [Fact]
