@@ -109,10 +109,11 @@ namespace DependDB.Analyzer
                 host.AddLibPath(directory.FullName);
             }
 
-            // Handlers are added on every call and never removed, so a second Analyze on the same
-            // instance adds each finding twice.
+            // The handler of an earlier Analyze on this instance is removed first, so each finding
+            // is added once.
             foreach (var dependencyDetector in DependencyDetectors)
             {
+                dependencyDetector.DependencyFound -= DependencyFound;
                 dependencyDetector.DependencyFound += DependencyFound;
             }
 

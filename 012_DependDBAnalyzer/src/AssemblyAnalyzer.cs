@@ -59,7 +59,7 @@ namespace DependDB.Analyzer
       string pdbLocation = Path.ChangeExtension(_assembly.Location, "pdb");
       if (File.Exists(pdbLocation))
       {
-        // The file stream opened here is handed to PdbReader and never closed in this class.
+        // The file stream opened here is handed to PdbReader, which closes it when Run disposes it.
         _pdbReader = new PdbReader(File.OpenRead(pdbLocation), host);
       }
 
@@ -76,11 +76,14 @@ namespace DependDB.Analyzer
 
     /// <summary>
     /// Traverses the whole assembly synchronously; subscribe to events before calling, since
-    /// earlier elements are not replayed.
+    /// earlier elements are not replayed. The symbol file is released afterwards, so Run is called
+    /// once.
     /// </summary>
     public void Run()
     {
       _traverser.Traverse(_assembly);
+      if (_pdbReader != null)
+        _pdbReader.Dispose();
     }
 
     public MetadataTraverser Traverser

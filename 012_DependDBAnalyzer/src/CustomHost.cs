@@ -20,9 +20,10 @@ namespace DependDB.Analyzer
 			if (unifiedIdentity == this.CoreAssemblySymbolicIdentity) return unifiedIdentity;
 
 			// Avoid frequent calls to Location which is expensive
+			AssemblyIdentity cachedIdentity;
 			lock (GlobalLock.LockingObject)
-				if (_unifiedIdentities.TryGetValue(assemblyIdentity, out unifiedIdentity))
-					return unifiedIdentity;   // Found a unified assembly
+				if (_unifiedIdentities.TryGetValue(assemblyIdentity, out cachedIdentity))
+					return cachedIdentity;   // Found a unified assembly
 
 			// There are some assemblies that don't reference the core assembly and yet need to be unified.
 			if (this.CoreAssemblySymbolicIdentity.Location.Length > 0 && IteratorHelper.EnumerableIsNotEmpty(assemblyIdentity.PublicKeyToken))
@@ -34,13 +35,14 @@ namespace DependDB.Analyzer
 					var unified = LoadUnitFrom(probePath) as IAssembly;
 					if (unified != null && !(unified is Dummy))
 					{
+						// Another thread may have probed the same identity meanwhile; both store the same result.
 						lock (GlobalLock.LockingObject)
-							_unifiedIdentities.Add(assemblyIdentity, unified.AssemblyIdentity);
+							_unifiedIdentities[assemblyIdentity] = unified.AssemblyIdentity;
 						return unified.AssemblyIdentity;
 					}
 				}
 			}
-			return assemblyIdentity;
+			return unifiedIdentity;
 		}
 
 		private static string Probe(string probeDirectory, string name)

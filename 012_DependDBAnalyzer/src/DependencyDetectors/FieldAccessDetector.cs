@@ -51,12 +51,12 @@ namespace DependDB.Analyzer.DependencyDetectors
         
         private void FieldDependency(IOperation metadata, MetadataEventArgs args, DependencyType dependencyType)
 		{
-			// ResolvedField on an unresolvable reference gives a dummy rather than null, so this
-			// path does not check resolution.
+			// ResolvedField on an unresolvable reference gives a dummy rather than null; it is
+			// skipped like the unresolvable targets of the other detectors.
 			IFieldDefinition field = ((IFieldReference)metadata.Value).ResolvedField;
             // Private fields are only reachable from their own type, so they are not counted as
             // dependencies.
-            if (field.Visibility == TypeMemberVisibility.Private) return;
+            if (field is Dummy || field.Visibility == TypeMemberVisibility.Private) return;
 
             // Here the field is the target and the accessing member the source, and the location
             // is taken from the field, not the instruction.

@@ -79,6 +79,15 @@ namespace DependDB.Tests.Analyzer
         }
 
         [Fact]
+        public void ASecondAnalyzeOnTheSameAnalyzerReportsEachDependencyOnce()
+        {
+            var analyzer = new DependDB.Analyzer.Analyzer(new AssemblyNameFilter(new[] { "SampleLib" }, new string[0]));
+            analyzer.Analyze(ProjectAssemblies, ReferencedDirectories, Root);
+
+            Assert.Equal(s_report.Value.Dependencies.Length, analyzer.Analyze(ProjectAssemblies, ReferencedDirectories, Root).Dependencies.Length);
+        }
+
+        [Fact]
         public void WarnsThroughTheSenderAboutTypesItCannotResolveAndSkipsThem()
         {
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "DependDB.AnalyzerTests"));
