@@ -36,12 +36,15 @@ namespace DependDB.SourceLocator
             var assemblyName = type.Assembly.GetName().Name;
             var typeName = type.FullName;
             var sandbox = (RemoteSandbox<TIn,TOut>)domain.CreateInstanceAndUnwrap(assemblyName, typeName);
-            // If Execute throws, the unload below is skipped and the domain stays loaded.
-            TOut output = sandbox.Execute(input, method);
-
-            AppDomain.Unload(domain);
-
-            return output;
+            // The domain is unloaded also when Execute throws.
+            try
+            {
+                return sandbox.Execute(input, method);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
         }
     }
 

@@ -95,9 +95,11 @@ namespace DependDB.BuildProcessor.XReferencer {
 
             // The stylesheet is opened relative to the current directory, the same base used to
             // find the XRef tool.
-            var transform = p.NewXsltCompiler()
-                .Compile(File.OpenRead("xref2depxml.xslt"))
-                .Load();
+            XsltTransformer transform;
+            using (var stylesheet = File.OpenRead("xref2depxml.xslt"))
+                transform = p.NewXsltCompiler()
+                    .Compile(stylesheet)
+                    .Load();
             transform.InitialContextNode = parsedFile;
             Serializer s = new Serializer();
             StringWriter resultStream = new StringWriter();
