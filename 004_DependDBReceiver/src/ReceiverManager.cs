@@ -77,8 +77,12 @@ namespace DependDB.Receiver
             ? data.Data.notificationToAddresses.Split(',')
             : Enumerable.Empty<string>();
         // Admin addresses are always added to the caller's recipients; Union also removes
-        // duplicates, so an admin listed by the package gets one copy.
-        toAddresses = toAddresses.Union(ReceiverConfiguration.Settings.AdminEmails);
+        // duplicates, so an admin listed by the package gets one copy. Without the receiver
+        // section there are no admins.
+        IEnumerable<string> adminEmails = ReceiverConfiguration.Settings != null
+            ? ReceiverConfiguration.Settings.AdminEmails
+            : Enumerable.Empty<string>();
+        toAddresses = toAddresses.Union(adminEmails);
         IEnumerable<string> ccAddresses =
             data.Data.notificationCcAddresses != null
             ? data.Data.notificationCcAddresses.Split(',')
@@ -96,7 +100,7 @@ namespace DependDB.Receiver
         SmtpReporter<HtmlMailReportFormatter> adminReporter = new SmtpReporter<HtmlMailReportFormatter>(
             (w, e) => BuildTitle(w, e, data.Data.Project.name, data.Data.Project.branch, data.Data.Project.version, true),
             new HtmlMailReportFormatter(),
-            ReceiverConfiguration.Settings.AdminEmails,
+            adminEmails,
             Enumerable.Empty<string>(),
             htmlMail: true);
 
@@ -108,6 +112,10 @@ namespace DependDB.Receiver
         if (adminReporter.HasErrors || adminReporter.HasWarnings)
         {
           SendReport(data, adminReporter);
+        }
+        else
+        {
+          adminReporter.Dispose();
         }
 
         // On errors the package is marked failed instead of deleted, and the loop stops, so no

@@ -55,8 +55,17 @@ namespace DependDB.Receiver.DataProcessors
 		{
 			_repo = new ReceiverEntityRepository(_connectionString);
 			// The transaction is started before any lookup so that every find and insert below
-			// sees one consistent snapshot.
-			_transaction = _repo.StartTransaction(IsolationLevel.Snapshot);
+			// sees one consistent snapshot. If it cannot start, the repository is disposed and the
+			// error goes on to the caller.
+			try
+			{
+				_transaction = _repo.StartTransaction(IsolationLevel.Snapshot);
+			}
+			catch
+			{
+				_repo.Dispose();
+				throw;
+			}
 			_reporter = reporter;
 			_thrower = GetThrower(reporter);
 			_adminReporter = adminReporter;
@@ -268,7 +277,6 @@ namespace DependDB.Receiver.DataProcessors
 									if (possibleOwners.Length > 1)
 									{
 										_reporter.ReportWarning(String.Format("The assembly '{0}' (version '{1}') was not already in the database and multiple possible owner projects could be found. Therefore the assembly will be inserted as unclaimed assembly.", xmlAssembly.name, xmlAssembly.version));
-										_thrower.Throw(new ReferencedAssemblyMissingException(xmlAssembly, possibleOwners[0]));
 									}
 									else
 									{

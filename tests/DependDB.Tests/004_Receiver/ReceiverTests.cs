@@ -178,6 +178,21 @@ namespace DependDB.Tests.Receiver
             Assert.Equal(new[] { VersionId("Claimer", "1.0.0.0") }, Links("X"));
         }
 
+        [Fact]
+        public void AReferencedAssemblyThatSeveralProjectsClaimIsInsertedAsUnclaimed()
+        {
+            Assert.True(Import("a.xml", Package("Owner", "1.0.0.0", Assembly(1, "Lib"))));
+            Assert.True(Import("b.xml", Package("Second", "1.0.0.0", Assembly(1, "Lib", version: "1.1.0.0"))));
+            // Lib 2.0 is not in the database, and two projects claim Lib: no owner can be told.
+            Assert.True(Import("c.xml", Package("User", "1.0.0.0", Assembly(1, "App") + Assembly(2, "Lib", "OtherProject", "2.0.0.0"),
+                Dependency(2, "Lib.T", Dependent(1, "App.A")))));
+
+            Assert.False(File.Exists(Path.Combine(_input, "c.failed")));
+            Assert.Equal(new[] { 1 }, Links("Lib", "2.0.0.0"));
+            Assert.Equal(1, Dependencies("App.A", visible: true));
+            Assert.Contains("multiple possible owner projects could be found", Mail("WARNING", "User"));
+        }
+
         [Theory]
         [InlineData("DuplicateAssemblyKeyException", false)]
         [InlineData("ProjectVersionAssemblyAlreadyInDatabaseException", false)]

@@ -34,6 +34,8 @@ namespace DependDB.Receiver.DataProviders.File
       catch (Exception)
       {
         s_log.ErrorFormat("Could not delete file {0}", data.UniqueId);
+        // Rethrown, so ReceiverManager reports the error and ignores the package instead of receiving it again.
+        throw;
       }
     }
 
