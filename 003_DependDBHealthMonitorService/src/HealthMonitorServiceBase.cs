@@ -1,6 +1,7 @@
 using log4net;
 using System;
 using System.ServiceProcess;
+using System.Threading;
 
 namespace DependDB.HealthMonitor.Service
 {
@@ -12,7 +13,7 @@ namespace DependDB.HealthMonitor.Service
 	    static readonly ILog s_log = LogManager.GetLogger(typeof(HealthMonitorServiceBase));
 
 	    bool _disposed;
-	    bool _stopRequest;
+	    volatile bool _stopRequest;
 
 	    /// <summary>
 	    /// PerformWork is called while the service is looping through perform work. It
@@ -76,18 +77,27 @@ namespace DependDB.HealthMonitor.Service
 		    {
 			    PerformStart();
 			    s_log.Info("OnStart: Service started successfully.");
-                // Runs PerformWork until it returns false or PerformStop sets _stopRequest. Each
-                // pass through the empty loop body is one call to PerformWork.
-                do {} while(!_stopRequest && PerformWork());
+                // The work runs on a thread of its own, so OnStart returns at once and a stop
+                // request can arrive while the queries run.
+                new Thread(() => {
+                    try {
+                        // Runs PerformWork until it returns false or PerformStop sets _stopRequest. Each
+                        // pass through the empty loop body is one call to PerformWork.
+                        do {} while(!_stopRequest && PerformWork());
 
-                // The report is sent only when the loop ended by itself, so a stop or a shutdown
-                // skips PerformEnd.
-                if (!_stopRequest) {
-					PerformEnd();
-                }
-                // Stop() leads to OnStop, so resources are also disposed after a loop that
-                // finished on its own.
-                Stop();
+                        // The report is sent only when the loop ended by itself, so a stop or a shutdown
+                        // skips PerformEnd.
+                        if (!_stopRequest) {
+                            PerformEnd();
+                            // Stop() leads to OnStop, so resources are also disposed after a loop that
+                            // finished on its own.
+                            Stop();
+                        }
+                    } catch (Exception e) {
+                        s_log.Error("OnStart: The service's work failed due to the following error:", e);
+                        Stop();
+                    }
+                }).Start();
 		    }
 		    catch (Exception e)
 		    {

@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.ServiceModel.Web;
+using System.Threading;
 using DependDB.HealthMonitor.Configuration;
+using DependDB.HealthMonitor.Service;
 using DependDB.Tests.Receiver;
 using DependDB.Tests.WebService;
 using DependDB.WebService;
@@ -46,11 +48,21 @@ namespace DependDB.Tests.HealthMonitor
         "xml/count?an=WsTest.Lib&fqtn=WsTest.Lib.Base&pc=2",
         "json/count?an=WsTest.Lib&fqtn=WsTest.Lib.Base&dc=3",
         "json/typesummary?an=WsTest.Lib&fqtn=WsTest.Lib.Base",
-        "xml/memberssummary?an=WsTest.Lib&fqtn=WsTest.Lib.Base&members=Method|System.Void WsTestDo()",
+        "xml/memberssummary?an=WsTest.Lib&fqtn=WsTest.Lib.Base&members=Method%7CSystem.Void%20WsTestDo%28%29",
         "xml/typedetail?an=WsTest.Lib&fqtn=WsTest.Lib.Base",
-        "xml/memberdetail?an=WsTest.Lib&fqtn=WsTest.Lib.Base&mt=Method&ms=System.Void WsTestDo()",
+        "xml/memberdetail?an=WsTest.Lib&fqtn=WsTest.Lib.Base&mt=Method&ms=System.Void%20WsTestDo%28%29",
       }, queryStrings);
       Assert.Equal(queryStrings.Length, (int) _domain.GetData("executed"));
+      Assert.Empty(_smtp.Mails);
+    }
+
+    [Fact]
+    public void ConfiguredValuesAreUrlEncoded_ANestedTypesPlusAndARefParametersAmpersandToo ()
+    {
+      var queryStrings = Run(Url, "00:01:00", "00:01:00", "", "", "<memberDetailQueries><memberDetailQuery name='m' assemblyName='WsTest.Lib' "
+          + "fullyQualifiedTypeName='WsTest.Lib.Base+Nested' memberType='Method' memberSignature='System.Void Set(System.Int32&amp;)' /></memberDetailQueries>");
+
+      Assert.Equal(new[] { "xml/memberdetail?an=WsTest.Lib&fqtn=WsTest.Lib.Base%2BNested&mt=Method&ms=System.Void%20Set%28System.Int32%26%29" }, queryStrings);
       Assert.Empty(_smtp.Mails);
     }
 
@@ -84,6 +96,39 @@ namespace DependDB.Tests.HealthMonitor
       Assert.Contains("): ERRORS\n", mail);
       Assert.Contains("<h3>6 errors occurred: </h3>", mail);
       Assert.Contains("<li><b>HealthMonitorException:</b> Error while querying 'xml/typedetail?an=WsTest.Lib&fqtn=WsTest.Lib.Base': ", mail);
+    }
+
+    /// <summary>
+    /// The service's base with a work loop that waits for the test: PerformWork returns once Release is set.
+    /// </summary>
+    private class WaitingService : HealthMonitorServiceBase
+    {
+      public readonly ManualResetEventSlim Release = new ManualResetEventSlim();
+      public readonly ManualResetEventSlim Ended = new ManualResetEventSlim();
+
+      public void Start () { OnStart(new string[0]); }
+      protected override bool PerformWork () { Release.Wait(); return false; }
+      protected override void PerformEnd () { Ended.Set(); }
+    }
+
+    [Fact]
+    public void ServiceStartReturnsAtOnce_TheQueriesRunAfterIt_ThenTheReport ()
+    {
+      var service = new WaitingService();
+      try
+      {
+        // A start that ran the queries itself would stay pending with the service control manager, and
+        // no stop request could arrive meanwhile.
+        var start = new Thread(service.Start);
+        start.Start();
+        Assert.True(start.Join(TimeSpan.FromSeconds(10)));
+        Assert.False(service.Ended.IsSet);
+      }
+      finally
+      {
+        service.Release.Set();
+      }
+      Assert.True(service.Ended.Wait(TimeSpan.FromSeconds(10)));
     }
 
     private AppDomain _domain;

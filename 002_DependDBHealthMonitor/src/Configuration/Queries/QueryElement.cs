@@ -57,10 +57,11 @@ namespace DependDB.HealthMonitor.Configuration.Queries
                     var value = property.GetValue(this, null);
                     var key = "{" + configurationPropertyAttribute.Name + "}";
 
-                    // A set value fills every occurrence of its placeholder with its ToString.
+                    // A set value fills every occurrence of its placeholder with its ToString,
+                    // URL-encoded, so a nested type's '+' or a ref parameter's '&' reaches the service.
                     if (value != null)
                     {
-                        queryString = queryString.Replace(key, value.ToString());
+                        queryString = queryString.Replace(key, Uri.EscapeDataString(value.ToString()));
                         continue;
                     }
 
