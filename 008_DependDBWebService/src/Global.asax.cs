@@ -50,11 +50,11 @@ namespace DependDB.WebService
       switch (custom.ToLowerInvariant ())
       {
         case "queryparams":
-          // Concatenates only the values in request order, without keys or separators; for example
-          // a=1&b=23 and a=12&b=3 both give "123" and share a cache entry.
+          // Each key and value in request order, URL-encoded and separated as in a query string, so
+          // a=1&b=23 and a=12&b=3 give different strings and cache entries.
           StringBuilder builder = new StringBuilder();
           for (int i = 0; i < context.Request.QueryString.Count; i++)
-            builder.Append (context.Request.QueryString[i]);
+            builder.Append (HttpUtility.UrlEncode (context.Request.QueryString.GetKey (i))).Append ('=').Append (HttpUtility.UrlEncode (context.Request.QueryString[i])).Append ('&');
           return builder.ToString ();
 
         case "rawurl":

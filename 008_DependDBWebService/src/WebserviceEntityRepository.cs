@@ -120,7 +120,8 @@ namespace DependDB.WebService
 
         private int? GetTypeIdByFullyQualifiedTypeName(TypeIdentifier typeIdentifier)
         {
-            return Db.Query<int>(
+            // Read as int?, so a type that is not in the database gives null, not 0.
+            return Db.Query<int?>(
                 @"SELECT t.Id
           FROM Type t
           WHERE t.FullyQualifiedTypeNameHash = @FullyQualifiedTypeNameHash 
@@ -131,7 +132,7 @@ namespace DependDB.WebService
 
         private int? GetMemberId(MemberIdentifier memberIdentifier)
         {
-            return Db.Query<int>(
+            return Db.Query<int?>(
                 @"SELECT m.Id
           FROM Member m
           WHERE m.MemberSignatureHash = @MemberSignatureHash 
@@ -337,6 +338,8 @@ namespace DependDB.WebService
             // Members are always included here, because the member filter appended below narrows
             // the type-wide condition.
             var query = BuildQuery(typeIdentifier, true, direction);
+            if (query == null)
+                return null;
 
             // Dapper passes the @MemberIds list as one array parameter.
             query.WhereExpression += string.Format(" AND {0}p.MemberId = ANY(@MemberIds)", direction.SearchPrefix);

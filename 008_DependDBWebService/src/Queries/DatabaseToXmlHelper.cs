@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using DependDB.Database.Entities;
 using DependDB.Xml;
@@ -57,7 +58,9 @@ namespace DependDB.WebService.Queries
 			public string MemberSignature { get; private set; }
 		}
 
-		private static readonly Dictionary<ElementKey, Element> _elementDictionary = new Dictionary<ElementKey, Element>();
+		// Concurrent, since requests are served in parallel; two requests that build the same new
+		// key at once both get the Element added first.
+		private static readonly ConcurrentDictionary<ElementKey, Element> _elementDictionary = new ConcurrentDictionary<ElementKey, Element>();
 
 		public static Element CreateElement(DependencyPartEntity dependencyPart)
 		{
@@ -95,7 +98,7 @@ namespace DependDB.WebService.Queries
 						element.Item = dependencyPart.Member == null ? null : SerializationHelper.DeserializeMember(dependencyPart.Member.MemberXML, dependencyPart.Member.MemberType);
 					}
 				}
-				_elementDictionary.Add(key, element);
+				_elementDictionary.TryAdd(key, element);
 			}
 			return _elementDictionary[key];
 		}
