@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
@@ -8,15 +9,15 @@ namespace DependDB.Database
 {
 	public static class DbTypeHelper
 	{
-		private static readonly Dictionary<Type, IEnumerable<PropertyInfo>> s_propertyCache = new Dictionary<Type, IEnumerable<PropertyInfo>>();
+		private static readonly ConcurrentDictionary<Type, IEnumerable<PropertyInfo>> s_propertyCache = new ConcurrentDictionary<Type, IEnumerable<PropertyInfo>>();
 		/// <summary>
-		/// Results are cached per type. The Dictionary is not locked, so concurrent first calls for
-		/// a type may race.
+		/// Results are cached per type, in a concurrent dictionary, so concurrent first calls for a
+		/// type are safe.
 		/// </summary>
 		public static IEnumerable<PropertyInfo> GetDbProperties(Type type)
 		{
 			if (!s_propertyCache.ContainsKey(type))
-				s_propertyCache.Add(type, type.GetProperties().Where(p => !p.GetCustomAttributes(typeof(DbIgnoreAttribute), true).Any()));
+				s_propertyCache.TryAdd(type, type.GetProperties().Where(p => !p.GetCustomAttributes(typeof(DbIgnoreAttribute), true).Any()));
 
 			return s_propertyCache[type];
 		}

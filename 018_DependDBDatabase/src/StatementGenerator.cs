@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -8,13 +9,14 @@ namespace DependDB.Database
 {
     public static class StatementGenerator
     {
-        private static readonly Dictionary<Type, string> s_selectCache = new Dictionary<Type, string>();
-        private static readonly Dictionary<Type, string> s_insertCache = new Dictionary<Type, string>();
-        private static readonly Dictionary<Type, string> s_updateCache = new Dictionary<Type, string>();
-        private static readonly Dictionary<Type, string> s_deleteCache = new Dictionary<Type, string>();
+        // Concurrent, since repositories on several threads share these caches.
+        private static readonly ConcurrentDictionary<Type, string> s_selectCache = new ConcurrentDictionary<Type, string>();
+        private static readonly ConcurrentDictionary<Type, string> s_insertCache = new ConcurrentDictionary<Type, string>();
+        private static readonly ConcurrentDictionary<Type, string> s_updateCache = new ConcurrentDictionary<Type, string>();
+        private static readonly ConcurrentDictionary<Type, string> s_deleteCache = new ConcurrentDictionary<Type, string>();
 
-        private static readonly Dictionary<Tuple<Type, object>, string> s_selectWhereCache =
-            new Dictionary<Tuple<Type, object>, string>();
+        private static readonly ConcurrentDictionary<Tuple<Type, Type>, string> s_selectWhereCache =
+            new ConcurrentDictionary<Tuple<Type, Type>, string>();
 
         /// <summary>
         /// Every occurrence of "Entity" is stripped, not just a suffix, so TypeEntity maps to table
@@ -36,7 +38,7 @@ namespace DependDB.Database
             // Each statement is built once per entity type and reused from then on.
             if (!s_selectCache.ContainsKey(entityType))
             {
-                s_selectCache.Add(entityType, GenerateSelectByIdInternal(entityType));
+                s_selectCache.TryAdd(entityType, GenerateSelectByIdInternal(entityType));
             }
 
             return s_selectCache[entityType];
@@ -71,7 +73,7 @@ namespace DependDB.Database
         {
             if (!s_insertCache.ContainsKey(type))
             {
-                s_insertCache.Add(type, GenerateInsertInternal(type));
+                s_insertCache.TryAdd(type, GenerateInsertInternal(type));
             }
 
             return s_insertCache[type];
@@ -119,7 +121,7 @@ namespace DependDB.Database
         {
             if (!s_updateCache.ContainsKey(type))
             {
-                s_updateCache.Add(type, GenerateUpdateInternal(type));
+                s_updateCache.TryAdd(type, GenerateUpdateInternal(type));
             }
 
             return s_updateCache[type];
@@ -166,7 +168,7 @@ namespace DependDB.Database
         {
             if (!s_deleteCache.ContainsKey(type))
             {
-                s_deleteCache.Add(type, GenerateDeleteInternal(type));
+                s_deleteCache.TryAdd(type, GenerateDeleteInternal(type));
             }
 
             return s_deleteCache[type];
@@ -192,16 +194,16 @@ namespace DependDB.Database
         }
 
         /// <summary>
-        /// The cache key pairs the type with the values object itself. Anonymous objects with equal
-        /// property values compare equal, so they share one entry.
+        /// The cache key pairs the type with the type of the values object, since only its property
+        /// names go into the text: calls with other values of the same type share one entry.
         /// </summary>
         public static string GenerateSelectWhere(Type entityType, object values)
         {
-            var tuple = Tuple.Create(entityType, values);
+            var tuple = Tuple.Create(entityType, values.GetType());
 
             if (!s_selectWhereCache.ContainsKey(tuple))
             {
-                s_selectWhereCache.Add(tuple, GenerateSelectWhereInternal(entityType, values));
+                s_selectWhereCache.TryAdd(tuple, GenerateSelectWhereInternal(entityType, values));
             }
 
             return s_selectWhereCache[tuple];

@@ -37,13 +37,13 @@ namespace DependDB.Database.Entities
 
 		public override int GetHashCodeFromUniqueValues()
 		{
-			// A null signature gives a null hash and this throws.
-			return MemberType.GetHashCode() ^ MemberSignatureHash.GetHashCode();
+			// A member of type None has no signature and no hash; it hashes by its type alone.
+			return MemberType.GetHashCode() ^ (MemberSignature == null ? 0 : MemberSignatureHash.GetHashCode());
 		}
 
 		public override bool EqualsByUniqueValues(MemberEntity other)
 		{
-			return MemberSignature.Equals(other.MemberSignature) // Signature hash is unique anyway, so don't check it
+			return string.Equals(MemberSignature, other.MemberSignature) // Signature hash is unique anyway, so don't check it
 			       && MemberType == other.MemberType;
 		}
 

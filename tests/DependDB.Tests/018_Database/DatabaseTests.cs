@@ -188,6 +188,18 @@ namespace DependDB.Tests.Database
         }
 
         [Fact]
+        public void AMemberOfTypeNone_HasNoSignature_AndHashesAndComparesByItsType()
+        {
+            var none = new MemberEntity(new DependDB.Xml.DependencyPart { fullyQualifiedTypeName = "A.T", typeType = TypeTypeEnum.Class });
+            var set = new System.Collections.Generic.HashSet<IEntityBase>(new EntityComparer()) { none };
+
+            Assert.Null(none.MemberSignature);
+            Assert.Contains(new MemberEntity { MemberType = MemberTypeEnum.None }, set);
+            Assert.DoesNotContain(new MemberEntity { MemberType = MemberTypeEnum.None, MemberSignature = "void M()" }, set);
+            Assert.False(none.EqualsByUniqueValues(new MemberEntity { MemberType = MemberTypeEnum.Method, MemberSignature = "void M()" }));
+        }
+
+        [Fact]
         public void SeedRows_HoldTheUnclaimedVersionAndATypePerDependencyTypeName()
         {
             var unclaimed = _repo.Db.Query<ProjectInfoRow>("SELECT * FROM ProjectInfoView WHERE ProjectVersionId = 1").Single();
