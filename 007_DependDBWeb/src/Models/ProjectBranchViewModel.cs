@@ -17,9 +17,9 @@ namespace DependDB.Web.Models
 
         public IEnumerable<ValidationResult> Validate(ValidationContext validationContext)
         {
-            // Runs a database query on every validation; Id is not part of the filter, so renaming
-            // a branch to its own current name also fails.
-            if (Database.Repository.Where<ProjectBranchViewModel>(new {ProjectId, Name}).Any())
+            // Runs a database query on every validation; the branch itself (same Id) is no
+            // duplicate, so saving a branch under its current name passes.
+            if (Database.Repository.Where<ProjectBranchViewModel>(new {ProjectId, Name}).Any(b => b.Id != Id))
                 yield return new ValidationResult(string.Format("There is already a branch named '{0}' inside the project with id '{1}'.", Name, ProjectId), new[]{"Name"});
         }
     }
