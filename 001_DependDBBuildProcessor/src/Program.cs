@@ -98,10 +98,10 @@ namespace DependDB.BuildProcessor
             bool configFileGiven = false;
             string configFilePath = c_configFile;
             // The first argument is taken as the config path only if that file exists; otherwise
-            // it is parsed as an ordinary option.
-            if (args.Length > 0 && File.Exists(args[0]))
+            // it is parsed as an ordinary option. A relative path is taken from the caller's folder.
+            if (args.Length > 0 && File.Exists(Path.Combine(currentDirectoryBackup, args[0])))
             {
-                configFilePath = args[0];
+                configFilePath = Path.Combine(currentDirectoryBackup, args[0]);
                 configFileGiven = true;
             }
             else

@@ -28,9 +28,10 @@ namespace DependDB.BuildProcessor.Parameterized
 			// value.
 			if (_converter != null)
 				obj = _converter.Convert(obj);
-			// Value types go through Convert.ChangeType so, for example, a string "5" or a long
-			// can fill an int property; reference types are set as given.
-			_property.SetValue(target, (obj.GetType().IsValueType ? Convert.ChangeType(obj, _targetType) : obj));
+			// Value types, and any value for a value type property, go through Convert.ChangeType
+			// so, for example, a string "5" or a long can fill an int property; other reference
+			// values are set as given.
+			_property.SetValue(target, (obj.GetType().IsValueType || _targetType.IsValueType ? Convert.ChangeType(obj, _targetType) : obj));
 		}
 	}
 }

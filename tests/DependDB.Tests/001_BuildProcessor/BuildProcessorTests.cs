@@ -194,6 +194,22 @@ namespace DependDB.Tests.BuildProcessor
         }
 
         [Fact]
+        public void TakesARelativeConfigurationPathFromTheCallersFolder()
+        {
+            string config = Config("<RetentionTime>7</RetentionTime>", "<ReportGenerators />" + FileSender());
+            string caller = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = _temp;
+            try
+            {
+                Assert.Equal("Sample main 1.0.0 7 https://git.example/{0}", Describe(RunToPackage(Path.GetFileName(config), ProjectArguments).Project));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = caller;
+            }
+        }
+
+        [Fact]
         public void LooksUpGeneratorsAndSendersByTheirConfiguredName()
         {
             var generator = Run(Layout, new[] { Config("<RetentionTime>0</RetentionTime>", "<ReportGenerators><ReportGenerator name='analyzer' /></ReportGenerators>") }.Concat(ProjectArguments).ToArray());
@@ -227,6 +243,9 @@ namespace DependDB.Tests.BuildProcessor
                 .SetParameters(new Dictionary<string, object> { { "outputPath", "out" } }));
             Assert.Contains("'compress'", missing.Message);
             Assert.Throws<ParameterizedValidationException>(() => ParameterizedAccessorBuilder.ValidateAndBuildAccessor(new TwoParametersOfOneName()));
+            // A StringParameter's text is converted for a value type property.
+            ParameterizedAccessorBuilder.ValidateAndBuildAccessor(sender).SetParameters(new Dictionary<string, object> { { "outputPath", "out" }, { "compress", "false" } });
+            Assert.False(sender.Compress);
 
             var generator = new AnalyzerReportGenerator();
             SetFilter(generator, "<Filter><Include filter='Sample*' /><Exclude filter='SampleApp' /></Filter>");
