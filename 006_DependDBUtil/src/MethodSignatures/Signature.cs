@@ -112,8 +112,9 @@ namespace DependDB.Util.MethodSignatures
     {
       // "static System.Void DoWork(System.Int32, System.String)" gives qualifiers "static",
       // returnType "System.Void", name "DoWork" and paramList "(System.Int32, System.String)".
-      // "()" is also a valid list.
-      RegEx = @"^\s*(?<qualifiers>(?:static)?)\s*(?<returnType>\S+)\s*(?<name>\S+)\s*(?<paramList>\(\s*(?:(?:[^\,\s]+)(?:\s*,\s*[^\,\s]+\s*)*)*\s*\))\s*$";
+      // "()" is also a valid list. The list is matched at most once, as nested repeats of it
+      // backtrack exponentially on a long argument without a closing parenthesis.
+      RegEx = @"^\s*(?<qualifiers>(?:static)?)\s*(?<returnType>\S+)\s*(?<name>\S+)\s*(?<paramList>\(\s*(?:(?:[^\,\s]+)(?:\s*,\s*[^\,\s]+\s*)*)?\s*\))\s*$";
     }
 
     /// <summary>
@@ -211,8 +212,8 @@ namespace DependDB.Util.MethodSignatures
     private PropertyGetSignature()
     {
       // The getter may take arguments. "System.String get_Item(System.Int32)" gives name "Item"
-      // and paramList "(System.Int32)".
-      RegEx = @"^\s*(?<qualifiers>(?:static)?)\s*(?<propertyType>\S+)\s*(?<partType>get)_(?<name>\S+)\s*(?<paramList>\(\s*(?:(?:[^\,\s]+)(?:\s*,\s*[^\,\s]+\s*)*)*\s*\))\s*$";
+      // and paramList "(System.Int32)". As in the method pattern, the list is matched at most once.
+      RegEx = @"^\s*(?<qualifiers>(?:static)?)\s*(?<propertyType>\S+)\s*(?<partType>get)_(?<name>\S+)\s*(?<paramList>\(\s*(?:(?:[^\,\s]+)(?:\s*,\s*[^\,\s]+\s*)*)?\s*\))\s*$";
     }
   }
 
@@ -233,10 +234,11 @@ namespace DependDB.Util.MethodSignatures
 
     private PropertySetSignature()
     {
-      // Needs at least one argument, and paramList carries no parentheses. "System.Void
-      // set_Item(System.Int32, System.String)" gives paramList "System.Int32" and propertyType
-      // "System.String".
-      RegEx = @"(^\s*(?<qualifiers>(?:static)?)\s*(?:\S+)\s*(?<partType>set)_(?<name>\S+)\s*\((?<paramList>\s*(?:(?:[^\,\s]+)(?:\s*,\s*[^\,\s]+\s*)*?))(?:\s*,\s*(?<propertyType>\S+))?)\s*\)\s*$";
+      // Needs at least one argument, the last being propertyType, and paramList carries no
+      // parentheses. "System.Void set_Item(System.Int32, System.String)" gives paramList
+      // "System.Int32" and propertyType "System.String"; "System.Void set_Name(System.String)"
+      // gives propertyType "System.String" and no paramList.
+      RegEx = @"(^\s*(?<qualifiers>(?:static)?)\s*(?:\S+)\s*(?<partType>set)_(?<name>\S+)\s*\((?:(?<paramList>\s*(?:(?:[^\,\s]+)(?:\s*,\s*[^\,\s]+\s*)*?))\s*,)?\s*(?<propertyType>\S+))\s*\)\s*$";
     }
   }
 

@@ -31,11 +31,12 @@ namespace DependDB.Util.Signatures.Builders {
         protected string FormatTypeName(string typeName, IEnumerable<string> genericParameters, string prefix) {
             foreach (var genericParam in genericParameters.Select((p, i) => new { Param = p, Index = i })) {
                 // Replaces each generic parameter name, when delimited on both sides, with prefix
-                // plus its position. With parameters [T], "List<T>" becomes "List<!0>".
+                // plus its position. With parameters [T], "List<T>" becomes "List<!0>". The closing
+                // delimiter is only looked at, so "Dictionary<T,T>" becomes "Dictionary<!0,!0>".
                 typeName = Regex.Replace(
                     typeName,
-                    @"([()<>,\s\[\]])" + genericParam.Param + @"([()<>,\s\[\]])",
-                    @"$1" + prefix + genericParam.Index + @"$2");
+                    @"([()<>,\s\[\]])" + genericParam.Param + @"(?=[()<>,\s\[\]])",
+                    @"$1" + prefix + genericParam.Index);
                 // Handles a type that is the parameter itself, with an optional bracketed suffix.
                 // For example, "T[]" becomes "!0[]".
                 typeName = Regex.Replace(

@@ -68,6 +68,8 @@ namespace DependDB.Util.Signatures.Builders {
 
 		public override void ParseSignature(string signature) {
 			base.ParseSignature(signature);
+			// The cursor starts over, so a reused builder reads the new signature from its start.
+			ResetPosition();
 			// The namespace ends at the last dot, so dots must not appear in type names.
 			_namespace = MoveLast(".", true);
 			// Cleared so a builder reused for another signature does not keep old enclosing types.
@@ -87,7 +89,8 @@ namespace DependDB.Util.Signatures.Builders {
 		}
 
 		public TypeSignatureDetail GetSignatureDetail() {
-			return new TypeSignatureDetail(GetNamespace(), GetEnclosingTypeNames(), GetTypeName(), GetGenericParameterCount());
+			// A copy of the enclosing type names, so parsing another signature leaves the detail as it is.
+			return new TypeSignatureDetail(GetNamespace(), new List<string>(GetEnclosingTypeNames()), GetTypeName(), GetGenericParameterCount());
 		}
 	}
 }

@@ -114,9 +114,9 @@ namespace DependDB.Util.Signatures.Differences
 
         public override int GetHashCode()
         {
-            // This hashes the sequence references, so equal sequences held in different instances
-            // may hash differently.
-            return Actual.GetHashCode() ^ Expected.GetHashCode();
+            // Hashes the elements, as Equals compares them, so equal sequences held in different
+            // instances hash the same.
+            return Actual.Concat(Expected).Aggregate(17, (hash, element) => hash * 31 + EqualityComparer<T>.Default.GetHashCode(element));
         }
     }
 }

@@ -47,7 +47,7 @@ namespace DependDB.Util.Signatures.Parsers
     {
       var strPos = str == null
                      ? _signature.Length
-                     : _signature.LastIndexOf(str, _signature.Length - 1, _signature.Length - 1 - _pos, StringComparison.Ordinal);
+                     : _signature.LastIndexOf(str, _signature.Length - 1, _signature.Length - _pos, StringComparison.Ordinal);
 
       if (strPos != -1)
       {
@@ -78,7 +78,7 @@ namespace DependDB.Util.Signatures.Parsers
 
     protected bool TryFetchLast(string str, bool skip = true)
     {
-      var strPos = _signature.LastIndexOf(str, _signature.Length - 1, _signature.Length - 1 - _pos, StringComparison.Ordinal);
+      var strPos = _signature.LastIndexOf(str, _signature.Length - 1, _signature.Length - _pos, StringComparison.Ordinal);
       if (strPos != -1)
       {
         _tempPart = _signature.Substring(_pos, strPos - _pos);
