@@ -14,37 +14,40 @@ namespace DependDB.Util
 
         public static string Download(string uriString, string filePath, bool makeReadOnly)
         {
-            // Each uri is downloaded once per process; later calls return the first path.
-            if (s_downloadedFiles.ContainsKey(uriString))
-                return s_downloadedFiles[uriString];
-
-            if (s_domain == null)
-                s_domain = AppDomain.CreateDomain("DependDB.VisualStudioIntegration.DownloadDomain");
-
-            string tempDirectoryPath = Path.GetTempPath();
-            string fileName = Path.GetFileNameWithoutExtension(filePath);
-            string fileExtension = Path.GetExtension(filePath);
-            int i = 0;
-            string possibleFilePath = Path.Combine(tempDirectoryPath, fileName + fileExtension);
-            // An existing file is never overwritten: the name is tried in the temp folder, then in
-            // numbered subfolders 1, 2, 3 until free.
-            while (File.Exists(possibleFilePath))
+            lock (s_downloadedFiles)
             {
-                ++i;
-                possibleFilePath = Path.Combine(tempDirectoryPath, i.ToString(CultureInfo.InvariantCulture), fileName + fileExtension);
+                // Each uri is downloaded once per process; later calls return the first path.
+                if (s_downloadedFiles.ContainsKey(uriString))
+                    return s_downloadedFiles[uriString];
+
+                if (s_domain == null)
+                    s_domain = AppDomain.CreateDomain("DependDB.VisualStudioIntegration.DownloadDomain");
+
+                string tempDirectoryPath = Path.GetTempPath();
+                string fileName = Path.GetFileNameWithoutExtension(filePath);
+                string fileExtension = Path.GetExtension(filePath);
+                int i = 0;
+                string possibleFilePath = Path.Combine(tempDirectoryPath, fileName + fileExtension);
+                // An existing file is never overwritten: the name is tried in the temp folder, then in
+                // numbered subfolders 1, 2, 3 until free.
+                while (File.Exists(possibleFilePath))
+                {
+                    ++i;
+                    possibleFilePath = Path.Combine(tempDirectoryPath, i.ToString(CultureInfo.InvariantCulture), fileName + fileExtension);
+                }
+
+                Directory.CreateDirectory(Path.GetDirectoryName(possibleFilePath));
+
+                string downloaderCodeBase = new Uri(typeof(Downloader).Assembly.CodeBase).LocalPath;
+                var instance = (Downloader)s_domain.CreateInstanceFromAndUnwrap(downloaderCodeBase, typeof(Downloader).FullName);
+                instance.Download(uriString, possibleFilePath);
+
+                if (makeReadOnly)
+                    File.SetAttributes(possibleFilePath, FileAttributes.ReadOnly);
+
+                s_downloadedFiles.Add(uriString, possibleFilePath);
+                return possibleFilePath;
             }
-
-            Directory.CreateDirectory(Path.GetDirectoryName(possibleFilePath));
-
-            string downloaderCodeBase = new Uri(typeof(Downloader).Assembly.CodeBase).LocalPath;
-            var instance = (Downloader)s_domain.CreateInstanceFromAndUnwrap(downloaderCodeBase, typeof(Downloader).FullName);
-            instance.Download(uriString, possibleFilePath);
-
-            if (makeReadOnly)
-                File.SetAttributes(possibleFilePath, FileAttributes.ReadOnly);
-
-            s_downloadedFiles.Add(uriString, possibleFilePath);
-            return possibleFilePath;
         }
 
         public static void ClearDownloadCache()

@@ -29,12 +29,15 @@ namespace DependDB.Util
         }
 
         /// <summary>
-        /// Release takes no lock, unlike RunLocking.
+        /// Release takes the same lock as RunLocking, so it waits for a running func.
         /// </summary>
         public void Release(TKey key)
         {
-            _namedLocks.Remove(key);
-            _results.Remove(key);
+            lock (_locker)
+            {
+                _namedLocks.Remove(key);
+                _results.Remove(key);
+            }
         }
     }
 }

@@ -29,9 +29,10 @@ namespace DependDB.Util
 
       string relativeFilePath;
 
-      // The comparison ignores case and treats "/" and "\" alike. The cut then uses only the
-      // root's length.
-      if (filePath.ToLower().Replace("/", "\\").StartsWith(rootPath.ToLower().Replace("/", "\\")))
+      // The comparison ignores case and treats "/" and "\" alike, and the root must end at a
+      // separator, so a sibling folder whose name begins with the root's is outside. The cut
+      // then uses only the root's length.
+      if (filePath.ToLower().Replace("/", "\\").StartsWith(rootPath.ToLower().Replace("/", "\\").TrimEnd('\\') + "\\"))
       {
         relativeFilePath = filePath.Substring(rootPath.Length, filePath.Length - rootPath.Length);
       }

@@ -83,16 +83,20 @@ namespace DependDB.Util.Caching
 
         public bool TryGetValue(TK key, out object value)
         {
-            // Reads take no lock.
-            bool result = _cache.TryGetValue(key, out value);
+            bool result;
+            lock (_locker)
+                result = _cache.TryGetValue(key, out value);
             if (result)
                 _strategy.NotifyElementAccessed(key);
             return result;
         }
 
+        /// <summary>
+        /// A copy of the keys, taken under the lock.
+        /// </summary>
         public ICollection<TK> Keys
         {
-            get { return _cache.Keys; }
+            get { lock (_locker) return _cache.Keys.ToList(); }
         }
     }
 
@@ -172,12 +176,13 @@ namespace DependDB.Util.Caching
         void AddCacheEntry(TK key, object payload)
         {
             // Removing first keeps one tracking entry per key; cleanup then makes room before the
-            // new entry.
-            RemoveCacheEntry(key);
-            CleanUpCache();
-
+            // new entry. All three run under the lock, so two adds of one key cannot both add.
             lock (_cacheReferencesLocker)
+            {
+                RemoveCacheEntry(key);
+                CleanUpCache();
                 _cacheReferences.Add(new CacheEntry<TK>(key) { Payload = payload });
+            }
             s_log.Debug("adding " + payload + " to cache");
         }
 
@@ -216,7 +221,7 @@ namespace DependDB.Util.Caching
             // recently accessed entries go.
             double free = Math.Ceiling(_maxCacheSize / 4.0 * 3);
             lock (_cacheReferencesLocker)
-                entriesToBeCleaned = _cacheReferences.OrderBy(e => e.LastAccessTime).TakeWhile(e => free-- > 0);
+                entriesToBeCleaned = _cacheReferences.OrderBy(e => e.LastAccessTime).TakeWhile(e => free-- > 0).ToList();
 
             foreach (var entry in entriesToBeCleaned)
                 _cache.Remove(entry.Key);

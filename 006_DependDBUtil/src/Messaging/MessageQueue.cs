@@ -15,11 +15,14 @@ namespace DependDB.Util.Messaging
       BaseMessageChannel channel;
       // The channel is created on first use, so publishing a type nobody subscribed to still
       // creates and stores a channel.
-      if (!_channels.TryGetValue(typeof(TMessageType), out channel))
+      lock (_channels)
       {
-        var chl = new MessageChannel<TMessageType>();
-        _channels[typeof(TMessageType)] = chl;
-        return chl;
+        if (!_channels.TryGetValue(typeof(TMessageType), out channel))
+        {
+          var chl = new MessageChannel<TMessageType>();
+          _channels[typeof(TMessageType)] = chl;
+          return chl;
+        }
       }
       return (MessageChannel<TMessageType>)channel;
     }
@@ -60,21 +63,27 @@ namespace DependDB.Util.Messaging
     /// </summary>
     public void Unsubscribe(SubscriptionToken token)
     {
-      foreach (var channel in _channels.Values)
+      lock (_channels)
       {
-        channel.Unsubscribe(token);
+        foreach (var channel in _channels.Values)
+        {
+          channel.Unsubscribe(token);
+        }
       }
     }
 
     internal void Destroy()
     {
-      foreach (var channel in _channels.Values)
+      lock (_channels)
       {
-        channel.Destroy();
+        foreach (var channel in _channels.Values)
+        {
+          channel.Destroy();
+        }
+        // Every channel is destroyed before the map is cleared, so later calls start with fresh
+        // channels.
+        _channels.Clear();
       }
-      // Every channel is destroyed before the map is cleared, so later calls start with fresh
-      // channels.
-      _channels.Clear();
     }
   }
 }

@@ -1,3 +1,5 @@
+using System.Threading;
+
 namespace DependDB.Util.Messaging
 {
     /// <summary>
@@ -17,8 +19,8 @@ namespace DependDB.Util.Messaging
         /// </summary>
         public SubscriptionToken()
         {
-            //BRAIN DAMAGE: Not thread-safe
-            _id = s_nextId++;
+            // Taken atomically, so tokens made on two threads at once still get distinct ids.
+            _id = Interlocked.Increment(ref s_nextId) - 1;
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 using DependDB.Util.Caching;
 using DependDB.Util.Messaging;
@@ -34,6 +35,60 @@ namespace DependDB.Tests.Util
             strategy.UpdateCacheSize(0);
             Assert.Empty(cache.Keys);
             Assert.Throws<InvalidOperationException>(() => new Cache<string>(strategy));
+        }
+
+        [Fact]
+        public void Cache_CanBeUsedFromSeveralThreadsAtOnce()
+        {
+            var strategy = new SimpleCaching<int>(8);
+            var cache = new Cache<int>(strategy);
+            Parallel.For(0, 4, worker =>
+            {
+                object value;
+                for (int i = 0; i < 20000; i++)
+                {
+                    cache.Add(i % 10, i);
+                    cache.TryGetValue(i * 7 % 10, out value);
+                    Assert.InRange(cache.Keys.Distinct().Count(), 0, 10);
+                    if (i % 5 == worker)
+                        cache.Remove(i % 10);
+                    if (worker == 0)
+                        strategy.UpdateCacheSize(8);
+                }
+            });
+        }
+
+        [Fact]
+        public void MessageQueue_CanUnsubscribeWhileChannelsOfNewTypesAreAdded()
+        {
+            var queue = new MessageQueue();
+            var token = queue.GenerateSubscriptionToken();
+            var stop = new CancellationTokenSource();
+            Exception failure = null;
+            var unsubscriber = new Thread(() =>
+            {
+                try
+                {
+                    for (; !stop.IsCancellationRequested; Thread.Sleep(1))
+                        queue.Unsubscribe(token);
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            unsubscriber.Start();
+            try
+            {
+                foreach (var type in typeof(object).Assembly.GetExportedTypes().Where(t => !t.IsValueType && !t.ContainsGenericParameters))
+                    typeof(MessageQueue).GetMethod("Publish").MakeGenericMethod(type).Invoke(queue, new object[] { null });
+            }
+            finally
+            {
+                stop.Cancel();
+            }
+            unsubscriber.Join();
+            Assert.Null(failure);
         }
 
         [Fact]

@@ -54,6 +54,13 @@ namespace DependDB.Tests.Util
         }
 
         [Fact]
+        public void GetRelativeSourceFilePath_KeepsFilesOfASiblingFolderOutsideTheRoot()
+        {
+            Assert.Equal("Lib/A.cs", PathUtility.GetRelativeSourceFilePath("/src/App", "/src/App/Lib/A.cs"));
+            Assert.Equal("", PathUtility.GetRelativeSourceFilePath("/src/App", "/src/AppTests/A.cs"));
+        }
+
+        [Fact]
         public void FileDownloader_DownloadsEachUrlOnceIntoTheTempFolder()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);

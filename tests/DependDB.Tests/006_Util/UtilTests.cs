@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using DependDB.Util;
 using DependDB.Util.Comparers;
 using DependDB.Util.Expressions;
@@ -68,6 +69,24 @@ namespace DependDB.Tests.Util
             executor.RunLocking("k", () => "third", overridden.Add);
 
             Assert.Equal(new[] { "first" }, overridden);
+        }
+
+        [Fact]
+        public void OverridingNamedLockExecutor_ReleaseWaitsForARunningFunc()
+        {
+            var executor = new OverridingNamedLockExecutor<string, string>();
+            var running = new ManualResetEvent(false);
+            var finish = new ManualResetEvent(false);
+            var run = new Thread(() => executor.RunLocking("k", () => { running.Set(); finish.WaitOne(); return "first"; }, r => { })) { IsBackground = true };
+            run.Start();
+            Assert.True(running.WaitOne(5000));
+
+            var release = new Thread(() => executor.Release("k")) { IsBackground = true };
+            release.Start();
+
+            Assert.False(release.Join(500));
+            finish.Set();
+            Assert.True(run.Join(5000) && release.Join(5000));
         }
 
         [Fact]
