@@ -17,8 +17,8 @@ namespace DependDB.Util {
 
 		public static void TimeAndLog(Action timed, ILog log, string description) {
 			TimeSpan duration = Time(timed);
-			description = description.Trim();
-			// The description becomes a format string, so braces in it must be escaped.
+			// The description becomes a format string, so braces in it are escaped.
+			description = description.Trim().Replace("{", "{{").Replace("}", "}}");
 			string loggedString = description.EndsWith(".") ? description + " (Took {0} seconds)" : description + " took {0} seconds.";
 			log.InfoFormat(loggedString, duration.TotalSeconds);
 		}

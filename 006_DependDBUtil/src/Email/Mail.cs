@@ -93,8 +93,9 @@ namespace DependDB.Util.Email {
 			if(!HasRecipients) {
 				return;
 			}
-			SmtpClient client = new SmtpClient();
-			client.Send(_message);
+			using(SmtpClient client = new SmtpClient()) {
+				client.Send(_message);
+			}
 		}
 	}
 }

@@ -30,9 +30,19 @@ namespace DependDB.BuildProcessor.Base.ReportGenerators
         public DependencyReport Execute(IEnumerable<FileInfo> projectAssemblies, IEnumerable<DirectoryInfo> referencedAssemblyDirectories, string projectRoot)
         {
             // The working directory switches to the ReportGenerators subfolder while the subclass
-            // runs. If ExecuteInternal throws, the process stays in that subfolder.
+            // runs. If ExecuteInternal throws, the directory it started from is set back.
+            string directory = Environment.CurrentDirectory;
             EnterTaskDirectory();
-            var report = ExecuteInternal(projectAssemblies, referencedAssemblyDirectories, projectRoot);
+            DependencyReport report;
+            try
+            {
+                report = ExecuteInternal(projectAssemblies, referencedAssemblyDirectories, projectRoot);
+            }
+            catch
+            {
+                Environment.CurrentDirectory = directory;
+                throw;
+            }
             LeaveTaskDirectory();
             return report;
         }
